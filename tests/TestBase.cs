@@ -1,0 +1,107 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Shared;
+using SqlServer;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FileManager.Tests
+{
+    /// <summary>Each test works on the database of db/start.sh (FM_CONNECTION overrides it) and its own folder.</summary>
+    public abstract class TestBase : IDisposable
+    {
+        protected static readonly string sConnection = Environment.GetEnvironmentVariable("FM_CONNECTION")
+            ?? "Server=127.0.0.1;Port=3307;Database=filemanager;User ID=filemanager;Password=filemanager;TreatTinyAsBoolean=false";
+        protected Tools oTools;
+        protected FileManager oFileManager;
+        protected string sWork;
+
+        protected TestBase()
+        {
+            oTools = new Tools(sConnection, "tester", "DEFAULT", 1, 1, "http://localhost/main");
+            oFileManager = new FileManager(ref oTools);
+            sWork = Path.Combine(Path.GetTempPath(), "fmtest_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(sWork);
+            Exec("UPDATE DP_LEVEL_DOC SET DOC_ENCRYPTION = 0");
+            Exec("UPDATE SERVER_MST SET DISABLED = 0, ALLOW_REPLICATION = 1");
+            Exec("DELETE FROM SERVER_MST WHERE SERVER_ID > 2");
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(sWork, true);
+        }
+
+        protected string MakeFile(string sName, string sContent)
+        {
+            string sPath = Path.Combine(sWork, sName);
+            File.WriteAllText(sPath, sContent);
+            return sPath;
+        }
+
+        protected int SaveFile(string sName, string sContent)
+        {
+            int iFileID = -1;
+            string sErr = string.Empty;
+            Assert.Equal(1, oFileManager.Save(ref iFileID, MakeFile(sName, sContent), ref sErr));
+            return iFileID;
+        }
+
+        protected string CopyOut(int iFileID)
+        {
+            string sErr = string.Empty;
+            string sPath = Path.Combine(sWork, "out_" + Guid.NewGuid().ToString("N"));
+            Assert.True(oFileManager.Copy(iFileID, sPath, ref sErr) == 1, sErr);
+            return File.ReadAllText(sPath);
+        }
+
+        protected static void Exec(string sSQL, params object[] arValues)
+        {
+            using (MySqlConnector.MySqlConnection oConn = new MySqlConnector.MySqlConnection(sConnection))
+            {
+                oConn.Open();
+                using (MySqlConnector.MySqlTransaction oTrans = oConn.BeginTransaction())
+                {
+                    TSql.Execute(oTrans, sSQL, arValues);
+                    oTrans.Commit();
+                }
+            }
+        }
+
+        protected static DataTable Query(string sSQL, params object[] arValues)
+        {
+            return TSql.Query(new MySqlConnector.MySqlConnection(sConnection), sSQL, arValues);
+        }
+
+        protected static string Scalar(string sSQL, params object[] arValues)
+        {
+            DataTable oDt = Query(sSQL, arValues);
+            return oDt.Rows.Count == 0 ? null : oDt.Rows[0][0].ToString();
+        }
+
+        protected static T Field<T>(object oOwner, string sName)
+        {
+            return (T)oOwner.GetType().GetField(sName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oOwner);
+        }
+
+        /// <summary>Runs onShown on the first visible form of type T once it is open (from within its modal loop).</summary>
+        protected static void WhenShown<T>(Action<T> onShown) where T : Form
+        {
+            Timer oTimer = new Timer { Interval = 300 };
+            oTimer.Tick += (s, e) =>
+            {
+                T oForm = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (oForm == null) return;
+                oTimer.Stop();
+                oTimer.Dispose();
+                onShown(oForm);
+            };
+            oTimer.Start();
+        }
+    }
+}
