@@ -1161,7 +1161,7 @@ namespace FileManager
 
                      if (obj_ExecuteData.CheckIn(ref oCheckInDs, true, ref sUploadLog) == ReturnCode_Nucleus.FAILURE)
                     {
-                        sUploadLog = sMessage;
+                        sMessage = sUploadLog;
                     }
                     if (sMessage.Length > 0)
                     {
