@@ -30,6 +30,7 @@ namespace FileManager.Tests
             Exec("UPDATE DP_LEVEL_DOC SET DOC_ENCRYPTION = 0");
             Exec("UPDATE SERVER_MST SET DISABLED = 0, ALLOW_REPLICATION = 1");
             Exec("DELETE FROM SERVER_MST WHERE SERVER_ID > 2");
+            Exec("DELETE FROM DENY_REPLICATION_SERVER");
         }
 
         public void Dispose()
@@ -87,6 +88,21 @@ namespace FileManager.Tests
         protected static T Field<T>(object oOwner, string sName)
         {
             return (T)oOwner.GetType().GetField(sName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oOwner);
+        }
+
+        protected static void AddServer(int iServerID, int iDisabled)
+        {
+            Exec("INSERT INTO SERVER_MST (SERVER_ID, SERVER_DESC, SERVER_URL, EXT_SERVER_URL, SERVER_VAULT_PATH, DISABLED, ALLOW_REPLICATION, REMARKS) VALUES (@P0, @P1, 'http://localhost/s', '', '/tmp/filemanager/vault2/', @P2, 1, 'test')",
+                iServerID, "SERVER" + iServerID, iDisabled);
+        }
+
+        /// <summary>Closes the message box shown by the code under test and returns its text.</summary>
+        protected static string CloseMessageBox()
+        {
+            Form oBox = Application.OpenForms.Cast<Form>().First(f => f.GetType().Name.Contains("MessageBox"));
+            string sText = string.Concat(oBox.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Select(f => f.GetValue(oBox) as string));
+            oBox.Close();
+            return sText;
         }
 
         /// <summary>Runs onShown on the first visible form of type T once it is open (from within its modal loop).</summary>
