@@ -82,7 +82,8 @@ namespace O2S.Components.PDF4NET
             string sTempImage = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
             try
             {
-                using (Image oSource = Image.FromFile(sImagePath))
+                using (FileStream oStream = File.OpenRead(sImagePath))
+                using (Image oSource = Image.FromStream(oStream))
                 using (Bitmap oBitmap = new Bitmap(oSource.Width, oSource.Height, PixelFormat.Format32bppArgb))
                 {
                     using (Graphics oGraphics = Graphics.FromImage(oBitmap))
