@@ -1,6 +1,7 @@
 // STAND-IN for SQL Server: MariaDB runs the project's SQL in MSSQL mode, and this piece turns the two
 // T-SQL forms MariaDB lacks into statements it runs: "If Exists(<query>) <statement> ELSE <statement>"
-// (the probe is evaluated, the chosen branch is run) and a number run into a keyword ("2AS" -> "2 AS").
+// (the probe is evaluated, the chosen branch is run) and a number run into a keyword ("2AS" -> "2 AS");
+// it also quotes the alias DIV, a plain name in T-SQL but an operator in MariaDB.
 // It also runs parameterised statements (@P0, @P1, ...) for the project's new SQL.
 using System;
 using System.Collections.Generic;
@@ -14,7 +15,7 @@ namespace SqlServer
     public static class TSql
     {
         #region Global Variables
-        private static readonly Regex oRunIn = new Regex(@"'(?:[^']|'')*'|\b(\d+)(AS|AND)\b", RegexOptions.IgnoreCase);
+        private static readonly Regex oRunIn = new Regex(@"'(?:[^']|'')*'|\b(\d+)(AS|AND)\b|\bDIV\b", RegexOptions.IgnoreCase);
         private static readonly Regex oIfExists = new Regex(@"^\s*If\s+Exists\s*\(", RegexOptions.IgnoreCase);
         #endregion
 
@@ -41,7 +42,7 @@ namespace SqlServer
         /// <summary>Returns the statement MariaDB runs for a T-SQL statement (empty when no branch is left to run).</summary>
         public static string Translate(DbConnection oConn, string sStatement)
         {
-            string sSQL = oRunIn.Replace(sStatement, m => m.Groups[1].Success ? m.Groups[1].Value + " " + m.Groups[2].Value : m.Value);
+            string sSQL = oRunIn.Replace(sStatement, m => m.Groups[1].Success ? m.Groups[1].Value + " " + m.Groups[2].Value : m.Value[0] == '\'' ? m.Value : "\"" + m.Value + "\"");
             Match oMatch = oIfExists.Match(sSQL);
             if (!oMatch.Success) return sSQL;
             int iClose = FindTopLevel(sSQL, oMatch.Length, ")");
