@@ -27,15 +27,23 @@ namespace FileManager.Tests
             oFileManager = new FileManager(ref oTools);
             sWork = Path.Combine(Path.GetTempPath(), "fmtest_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(sWork);
-            Exec("UPDATE DP_LEVEL_DOC SET DOC_ENCRYPTION = 0");
-            Exec("UPDATE SERVER_MST SET DISABLED = 0, ALLOW_REPLICATION = 1");
-            Exec("DELETE FROM SERVER_MST WHERE SERVER_ID > 2");
-            Exec("DELETE FROM DENY_REPLICATION_SERVER");
+            ResetSettings();
         }
 
         public void Dispose()
         {
             Directory.Delete(sWork, true);
+            ResetSettings();
+        }
+
+        /// <summary>The seed's settings, so every test (and the example afterwards) starts from them.</summary>
+        private static void ResetSettings()
+        {
+            Exec("UPDATE DP_LEVEL_DOC SET DOC_ENCRYPTION = 0");
+            Exec("UPDATE SERVER_MST SET DISABLED = 0, ALLOW_REPLICATION = 1, WRENCH_DRIVE_LETTER = NULL, WRENCH_DRIVE_SHARED_PATH = NULL");
+            Exec("DELETE FROM SERVER_MST WHERE SERVER_ID > 2");
+            Exec("DELETE FROM DENY_REPLICATION_SERVER");
+            Exec("UPDATE SYS_CONFIG SET USE_VIEWER = 2, VIEWER_TYPE = 3");
         }
 
         protected string MakeFile(string sName, string sContent)
