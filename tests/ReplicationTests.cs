@@ -92,17 +92,17 @@ namespace FileManager.Tests
             int iFileID = SaveFile("dialog.txt", "x"), iLinkedID = SaveFile("linked.txt", "y"), iSkippedID = SaveFile("skipped.txt", "z");
             AddServer(3, 0);
             Exec("INSERT INTO DOC_INFO_ASSO (DOC_ID_ASSO, FILE_ID, ASSOCIATION_TYPE, LINK_OBJECT_ID) VALUES (@P0, @P1, 4, @P0), (@P2, @P2, 10, @P0)", iFileID, iLinkedID, iSkippedID);
-            int iRows = 0;
+            string sShown = null;
             WhenShown<frmPostReplicationRequest>(oForm =>
             {
                 TreeList oGrid = Field<TreeList>(oForm, "xtlServer");
-                iRows = oGrid.Rows.Count;
+                sShown = string.Join(",", System.Linq.Enumerable.Select(System.Linq.Enumerable.Cast<DataGridViewRow>(oGrid.Rows), r => r.Cells[0].Value + "=" + r.Cells[3].Value));
                 oGrid.Rows[1].Cells[3].Value = false;
                 Field<Button>(oForm, "btnOk").PerformClick();
             });
             string sErr = string.Empty;
             Assert.Equal(1, oFileManager.RaiseReplicationRequest(Files(iFileID), ref sErr));
-            Assert.Equal(2, iRows);
+            Assert.Equal("2=True,3=True", sShown);
             Assert.Equal("2", Scalar("SELECT GROUP_CONCAT(SERVER_ID) FROM FILE_REPLICA WHERE FILE_ID = @P0", iFileID));
             Assert.Equal("2", Scalar("SELECT GROUP_CONCAT(SERVER_ID) FROM FILE_REPLICA WHERE FILE_ID = @P0", iLinkedID));
             Assert.Null(Scalar("SELECT SERVER_ID FROM FILE_REPLICA WHERE FILE_ID = @P0", iSkippedID));
