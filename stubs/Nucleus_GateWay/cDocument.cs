@@ -166,7 +166,11 @@ namespace Nucleus_GateWay
             if (iFileID > 0)
             {
                 DataTable oDt = TSql.Query(oTools.Native, "SELECT VAULT_PATH FROM FILE_INDEX WHERE FILE_ID = @P0", iFileID);
-                if (oDt.Rows.Count == 0) throw new Exception("File " + iFileID.ToString() + " does not exist");
+                if (oDt.Rows.Count == 0)
+                {
+                    oTools.KillFile(sUploadPath, Type.Missing, ref sErr);
+                    throw new Exception("File " + iFileID.ToString() + " does not exist");
+                }
                 sOldPath = oDt.Rows[0]["VAULT_PATH"].ToString();
             }
             else if (oTools.GetNextID("NEXT_FILE_ID", "CONFIG_DOC", ref iFileID, ref sErr) < 1) throw new Exception(sErr);
@@ -174,7 +178,7 @@ namespace Nucleus_GateWay
             oTools.GetLogOnServerDetails(ref sName, ref sURL, ref sURL3, ref sVault);
             string sPath = sVault + iFileID.ToString() + "_" + sFileName;
             int iResult = iEncrypted == 1 ? oTools.FileEncrypt(sUploadPath, sPath, iFileID, Type.Missing, ref sErr) : oTools.PutFile(sUploadPath, sPath, Type.Missing, ref sErr);
-            if (iResult < 0 || (iEncrypted == 1 && iResult < 1)) throw new Exception(sErr);
+            if (iResult < 1) throw new Exception(sErr);
             oTools.KillFile(sUploadPath, Type.Missing, ref sErr);
             if (sOldPath != null && sOldPath != sPath) oTools.KillFile(sOldPath, Type.Missing, ref sErr);
             using (MySqlConnection oConn = oTools.Native)
