@@ -165,6 +165,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "GetDate", "Tools");
                 return -1;
             }
         }
@@ -206,6 +207,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "GetLoginServerIDUsingURL", "Tools");
                 return -1;
             }
         }
@@ -239,6 +241,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "CanCopyFileToLocalServer", "Tools");
                 return -1;
             }
         }
@@ -342,6 +345,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "KillFile", "Tools");
                 return -1;
             }
         }
@@ -453,6 +457,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "GetMachineNameAndIp", "Tools");
                 return -1;
             }
         }
@@ -480,6 +485,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "CanWrite", "Tools");
                 return false;
             }
         }
@@ -494,6 +500,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "CreateDirectoryInServer", "Tools");
                 return -1;
             }
         }
@@ -523,6 +530,7 @@ namespace Shared
             catch (Exception e)
             {
                 sErr = e.Message;
+                ErrorLog(e.ToString(), e.Message, "", "ApplyWindowsSecurityToDirectory", "Tools");
                 return -1;
             }
         }

@@ -120,6 +120,7 @@ namespace Nucleus_GateWay
             catch (Exception e)
             {
                 sErr = e.Message;
+                oTools.ErrorLog(e.ToString(), e.Message, "", "CopyDocument", "cDocument");
                 return ReturnCode_Nucleus.NUCLEUS_GW_FAILURE;
             }
         }
@@ -287,6 +288,7 @@ namespace Nucleus_GateWay
             catch (Exception e)
             {
                 sErr = e.Message;
+                oTools.ErrorLog(e.ToString(), e.Message, sURL, "DownloadFile", "cFileManager");
                 return -1;
             }
         }

@@ -47,6 +47,7 @@ namespace PdfViewer
             catch (Exception e)
             {
                 rsErr = e.Message;
+                oTools.ErrorLog(e.ToString(), e.Message, "", "ViewFile", "PdfObjectViewer");
                 return -1;
             }
         }
