@@ -3316,7 +3316,7 @@ namespace FileManager
                                 if (oDs == null || oDs.Tables == null || oDs.Tables.Count == 0 || oDs.Tables[0].Rows.Count == 0)
                                 {
                                     oWBizLogics = new CWinAPI();
-                                    sPath = System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + sFileExtension;
+                                    sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + sFileExtension);
                                     if (!System.IO.File.Exists(sPath))
                                         System.IO.File.Create(sPath);
                                     oWBizLogics = new CWinAPI();

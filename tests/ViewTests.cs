@@ -23,6 +23,7 @@ namespace FileManager.Tests
             Registry.ClassesRoot.DeleteSubKeyTree(".fmtest", false);
             Registry.ClassesRoot.DeleteSubKeyTree(".pdf", false);
             Registry.ClassesRoot.DeleteSubKeyTree(".txt", false);
+            Registry.ClassesRoot.DeleteSubKeyTree(".QQQ", false);
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Autodesk", false);
         }
 
@@ -61,7 +62,7 @@ namespace FileManager.Tests
         public void ViewerForAnExtension()
         {
             string sErr = string.Empty;
-            Exec("INSERT INTO FILE_TYPE_MASTER (FILE_TYPE, IS_WIN_SETTING) VALUES ('.TST', 4)");
+            Exec("INSERT INTO FILE_TYPE_MASTER (FILE_TYPE, IS_WIN_SETTING) VALUES ('.TST', 4), ('.QQQ', 2)");
             Assert.Equal(Viewer.NativeViewer, ViewerFor(".TST", Mode.Single, 1, ref sErr));
             Assert.Equal(Viewer.Native, ViewerFor(".TXT", Mode.Single, 1, ref sErr));
             Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Autodesk\AutoCAD");
@@ -69,6 +70,10 @@ namespace FileManager.Tests
             Viewers(3, 1);
             ViewerFor(".TXT", Mode.Single, -1, ref sErr);
             Assert.Equal("M_6999", sErr);
+            ViewerFor(".QQQ", Mode.Single, -1, ref sErr);
+            Assert.Equal("M_6999", sErr);
+            Associate(".QQQ");
+            Assert.Equal(Viewer.Native, ViewerFor(".QQQ", Mode.Single, 1, ref sErr));
             Exec("INSERT INTO CONFIG_JVUE (SERVER_ID, VUESERVLET_DLL, JVUE_CODEBASE, FILE_VIEW_URL) VALUES (1, 'servlet', 'codebase', 'http://localhost/view')");
             Assert.Equal(Viewer.WrenchViewer, ViewerFor(".TXT", Mode.Single, 1, ref sErr));
             Viewers(3, 0);
