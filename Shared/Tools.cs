@@ -327,7 +327,7 @@ namespace Shared
         /// <summary>Copies a vault file; an encrypted one is encrypted again under the id its new name starts with.</summary>
         public int CloneFile(string sSource, string sDestination, object oURL, ref string sErr)
         {
-            if (!IsEncrypted(sSource)) return Transfer(sSource, sDestination, 0, 0, ref sErr);
+            if (!File.Exists(sSource) || !IsEncrypted(sSource)) return Transfer(sSource, sDestination, 0, 0, ref sErr);
             return Transfer(sSource, sDestination, GetFileIDPart(sSource), GetFileIDPart(sDestination), ref sErr);
         }
 

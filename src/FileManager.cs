@@ -209,6 +209,7 @@ namespace FileManager
                                 {
                                     throw new Exception(sFileNotAvailableMessage + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                                 }
+                                iEncrypt = 1;
                             }
                             else
                             {
@@ -826,6 +827,7 @@ namespace FileManager
                                 throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                             }
                         }
+                        else throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                     }
                 }
                 string[] SQLResult = new string[1];
@@ -901,6 +903,7 @@ namespace FileManager
                                 throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                             }
                         }
+                        else throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                     }
                 }
                 return 1;
@@ -1508,7 +1511,7 @@ namespace FileManager
                                                 File.SetAttributes(sSourceFile, FileAttributes.ReadOnly);
                                                 ProcessStartInfo pStartInfo = new ProcessStartInfo(sApplicationPath);
                                                 pStartInfo.WorkingDirectory = Path.GetDirectoryName(sSourceFile);
-                                                pStartInfo.Arguments = Path.GetFileName(sSourceFile);
+                                                pStartInfo.Arguments = "\"" + Path.GetFileName(sSourceFile) + "\"";
                                                 Process.Start(pStartInfo);
                                                 bStarted = true;
                                             }
@@ -1540,7 +1543,7 @@ namespace FileManager
                                                                 sApplicationName = sInstalledApplication;
                                                                 ProcessStartInfo pStartInfo = new ProcessStartInfo(sApplicationName);
                                                                 pStartInfo.WorkingDirectory = Path.GetDirectoryName(sSourceFile);
-                                                                pStartInfo.Arguments = Path.GetFileName(sSourceFile);
+                                                                pStartInfo.Arguments = "\"" + Path.GetFileName(sSourceFile) + "\"";
                                                                 Process.Start(pStartInfo);
                                                                 bStarted = true;
                                                                 break;
@@ -1593,7 +1596,7 @@ namespace FileManager
                                         File.SetAttributes(sSourceFile, FileAttributes.ReadOnly);
                                         ProcessStartInfo pStartInfo = new ProcessStartInfo(sApplicationName);
                                         pStartInfo.WorkingDirectory = Path.GetDirectoryName(sSourceFile);
-                                        pStartInfo.Arguments = Path.GetFileName(sSourceFile);
+                                        pStartInfo.Arguments = "\"" + Path.GetFileName(sSourceFile) + "\"";
                                         Process.Start(pStartInfo);
                                     }
                                     catch
@@ -1610,7 +1613,7 @@ namespace FileManager
                                                 File.SetAttributes(sSourceFile, FileAttributes.ReadOnly);
                                                 ProcessStartInfo pStartInfo = new ProcessStartInfo(sApplicationPath);
                                                 pStartInfo.WorkingDirectory = Path.GetDirectoryName(sSourceFile);
-                                                pStartInfo.Arguments = Path.GetFileName(sSourceFile);
+                                                pStartInfo.Arguments = "\"" + Path.GetFileName(sSourceFile) + "\"";
                                                 Process.Start(pStartInfo);
                                                 bStarted = true;
                                             }
@@ -1636,7 +1639,7 @@ namespace FileManager
                                                                     sApplicationName = sInstalledApplication;
                                                                     ProcessStartInfo pStartInfo = new ProcessStartInfo(sApplicationName);
                                                                     pStartInfo.WorkingDirectory = Path.GetDirectoryName(sSourceFile);
-                                                                    pStartInfo.Arguments = Path.GetFileName(sSourceFile);
+                                                                    pStartInfo.Arguments = "\"" + Path.GetFileName(sSourceFile) + "\"";
                                                                     Process.Start(pStartInfo);
                                                                     bStarted = true;
                                                                     break;
@@ -2355,7 +2358,7 @@ namespace FileManager
         }
         public int CopyPDF(int FileID, string DestinationFileName, ref string ErrorOnFailure)
         {
-            int IsFileSecure = 0;
+            int IsFileSecure = this.IsFileSecure(FileID);
             string ServerName = string.Empty;
             string Domain = string.Empty;
             string Password = string.Empty;
@@ -2524,7 +2527,7 @@ namespace FileManager
             {
                 if (oTools.sharedDriveLetter.Equals(string.Empty) || oTools.sharedPath.Equals(string.Empty))
                 {
-                    sSQL[0] = @"*,SELECT WRENCH_DRIVE_LETTER FROM SERVER_MST";
+                    sSQL[0] = string.Format(@"*,SELECT WRENCH_DRIVE_LETTER FROM SERVER_MST WHERE SERVER_ID = {0}", oTools.ServerID);
                     sSQL[1] = string.Format(@"*,SELECT WRENCH_DRIVE_SHARED_PATH FROM SERVER_MST WHERE SERVER_ID = {0}", oTools.ServerID);
                     iResult = oTools.GetData(oTools.Native, sSQL, ref oDataSet, ref sErr);
                     if (iResult > 0 && oDataSet != null && oDataSet.Tables.Count > 1 && oDataSet.Tables[0].Rows.Count > 0 && oDataSet.Tables[1].Rows.Count > 0)
@@ -2812,7 +2815,7 @@ namespace FileManager
             int iResult = -1;
              int iIsWinSetting = -1;
              int iViewerType = -1;
-             System.Data.DataSet oDs = null; 
+             System.Data.DataSet oDs = null, oDsConfig = null; 
             oDs = new DataSet();
             int iFile_Composition = 0;
             WBizLogics.CWinAPI oWBizLogics = null; 
@@ -2911,7 +2914,7 @@ namespace FileManager
                                     oWBizLogics = new CWinAPI();
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp.pdf");
                                     if (!System.IO.File.Exists(sPath))
-                                        System.IO.File.Create(sPath);
+                                        System.IO.File.Create(sPath).Dispose();
                                     if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                     {
                                         eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.PDFXchangeViewer;
@@ -2951,12 +2954,12 @@ namespace FileManager
                             {
                                     sSQL = new string[1];
                                     sSQL[0] = "*,select * from CONFIG_JVUE";
-                                    iResult = oTools.GetData(oTools.Native, sSQL, ref oDs, ref rsErr);
+                                    iResult = oTools.GetData(oTools.Native, sSQL, ref oDsConfig, ref rsErr);
                                     if (iResult == -1)
                                     {
                                         return iResult;
                                     }
-                                    if (oDs == null || oDs.Tables == null || oDs.Tables.Count == 0 || oDs.Tables[0].Rows.Count == 0)
+                                    if (oDsConfig == null || oDsConfig.Tables == null || oDsConfig.Tables.Count == 0 || oDsConfig.Tables[0].Rows.Count == 0)
                                     {
                                         if (iFile_Composition == 1)
                                         {
@@ -2966,7 +2969,7 @@ namespace FileManager
                                         {
                                             sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + oDs.Tables[2].Rows[0][0].ToString());
                                             if (!System.IO.File.Exists(sPath))
-                                                System.IO.File.Create(sPath);
+                                                System.IO.File.Create(sPath).Dispose();
                                             oWBizLogics = new CWinAPI();
                                             if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                             {
@@ -2988,7 +2991,7 @@ namespace FileManager
                             {                                   
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp.pdf");
                                     if (!System.IO.File.Exists(sPath))
-                                        System.IO.File.Create(sPath);
+                                        System.IO.File.Create(sPath).Dispose();
                                     oWBizLogics = new CWinAPI();
                                     if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                     {
@@ -3034,7 +3037,7 @@ namespace FileManager
                                 {
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0][0].ToString());
                                     if (!System.IO.File.Exists(sPath))
-                                        System.IO.File.Create(sPath); 
+                                        System.IO.File.Create(sPath).Dispose(); 
                                     oWBizLogics = new CWinAPI();
                                      if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                     {
@@ -3062,7 +3065,7 @@ namespace FileManager
                                     sPath = System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0]["FILE_TYPE"].ToString();
                                 }
                                 if (!System.IO.File.Exists(sPath))
-                                    System.IO.File.Create(sPath);
+                                    System.IO.File.Create(sPath).Dispose();
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                             }
                             break;
@@ -3072,7 +3075,7 @@ namespace FileManager
                             {
                                 sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + oDs.Tables[2].Rows[0][0].ToString());
                                 if (!System.IO.File.Exists(sPath))
-                                    System.IO.File.Create(sPath);                                
+                                    System.IO.File.Create(sPath).Dispose();                                
                                 oWBizLogics = new CWinAPI();
                                  if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 {
@@ -3091,7 +3094,7 @@ namespace FileManager
                             {
                                 sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0][0].ToString());
                                 if (!System.IO.File.Exists(sPath))
-                                    System.IO.File.Create(sPath);                                
+                                    System.IO.File.Create(sPath).Dispose();                                
                                 oWBizLogics = new CWinAPI();
                                 if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                 {
@@ -3123,7 +3126,7 @@ namespace FileManager
                             {
                                 sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0][0].ToString());
                                 if (!System.IO.File.Exists(sPath))
-                                    System.IO.File.Create(sPath);
+                                    System.IO.File.Create(sPath).Dispose();
                                 oWBizLogics = new CWinAPI();
                                 if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                 {
@@ -3269,7 +3272,7 @@ namespace FileManager
                         {
                                 oWBizLogics = new CWinAPI();
                                 sPath = System.IO.Path.GetTempPath() + "Testtemp.pdf";
-                                if (!System.IO.File.Exists(sPath)) System.IO.File.Create(sPath);
+                                if (!System.IO.File.Exists(sPath)) System.IO.File.Create(sPath).Dispose();
                                 oWBizLogics = new CWinAPI();
                                 if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 {
@@ -3318,7 +3321,7 @@ namespace FileManager
                                     oWBizLogics = new CWinAPI();
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + sFileExtension);
                                     if (!System.IO.File.Exists(sPath))
-                                        System.IO.File.Create(sPath);
+                                        System.IO.File.Create(sPath).Dispose();
                                     oWBizLogics = new CWinAPI();
                                     if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                     {
@@ -3339,7 +3342,7 @@ namespace FileManager
                             oWBizLogics = new CWinAPI();
                             sPath = System.IO.Path.GetTempPath() + "Testtemp.pdf";
                             if (!System.IO.File.Exists(sPath))
-                                System.IO.File.Create(sPath);
+                                System.IO.File.Create(sPath).Dispose();
                             oWBizLogics = new CWinAPI();
                             if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                             {
@@ -3367,7 +3370,7 @@ namespace FileManager
                                 oWBizLogics = new CWinAPI();
                                 sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                                 if (!System.IO.File.Exists(sPath))
-                                    System.IO.File.Create(sPath);
+                                    System.IO.File.Create(sPath).Dispose();
                                 oWBizLogics = new CWinAPI();
                                 if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 {
@@ -3385,7 +3388,7 @@ namespace FileManager
                         oWBizLogics = new CWinAPI();
                         sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                         if (!System.IO.File.Exists(sPath))
-                            System.IO.File.Create(sPath);
+                            System.IO.File.Create(sPath).Dispose();
                         oWBizLogics = new CWinAPI();
                         if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                             eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
@@ -3404,7 +3407,7 @@ namespace FileManager
                                 oWBizLogics = new CWinAPI();
                                 sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                                 if (!System.IO.File.Exists(sPath))
-                                    System.IO.File.Create(sPath);
+                                    System.IO.File.Create(sPath).Dispose();
                                 oWBizLogics = new CWinAPI();
                                 if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                     eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
@@ -3416,7 +3419,7 @@ namespace FileManager
                             oWBizLogics = new CWinAPI();
                             sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                             if (!System.IO.File.Exists(sPath))
-                                System.IO.File.Create(sPath);
+                                System.IO.File.Create(sPath).Dispose();
                             oWBizLogics = new CWinAPI();
                             if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
@@ -3431,7 +3434,7 @@ namespace FileManager
                             oWBizLogics = new CWinAPI();
                             sPath = System.IO.Path.GetTempPath() + "Testtemp.pdf";
                             if (!System.IO.File.Exists(sPath))
-                                System.IO.File.Create(sPath);
+                                System.IO.File.Create(sPath).Dispose();
                             oWBizLogics = new CWinAPI();
                             if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;

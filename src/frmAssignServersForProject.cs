@@ -189,11 +189,10 @@ namespace FileManager
                 if(eServerRetCode != (NucleusEnumerators.ReturnCode_Nucleus)NucleusEnumerators.ReturnCode_Nucleus.CONST_SUCCESS)
                 {
                     oUtility = new cUtilities(ref oTools);
-                    // With an error code, the details window opens only when PROCESS_DETAILS has
-                    // more than one row. Otherwise control falls through to the plain sErrDesc
-                    // check below.
+                    // With an error code, the details window opens when PROCESS_DETAILS has a row.
+                    // Otherwise control falls through to the plain sErrDesc check below.
                     if (eServerRetCode == NucleusEnumerators.ReturnCode_Nucleus.CONST_ERROR && oDsProject != null && oDsProject.Tables.Count > 1 &&
-                    oDsProject.Tables.Contains("PROCESS_DETAILS") && oDsProject.Tables["PROCESS_DETAILS"].Rows.Count > 1)
+                    oDsProject.Tables.Contains("PROCESS_DETAILS") && oDsProject.Tables["PROCESS_DETAILS"].Rows.Count > 0)
                     {
                         oDsNewProjectDetails = new DataSet();
                         oDsNewProjectDetails.Merge(oDsProject.Tables["PROCESS_DETAILS"]);

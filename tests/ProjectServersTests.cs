@@ -56,28 +56,34 @@ namespace FileManager.Tests
         [Fact]
         public void RefusedServerIsListedInTheDetailsWindow()
         {
-            string sMessage = null;
-            int iRows = 0;
-            WhenShown<frmAssignServersForProject>(oForm =>
+            AddServer(4, 0);
+            string[,] arCases = { { "2", "UPDATE SERVER_MST SET DISABLED = 1 WHERE SERVER_ID = 2", "Following servers are not added or deleted" },
+                { "4", "DELETE FROM SERVER_MST WHERE SERVER_ID = 4", "Sever Not added or removed" } };
+            for (int iCase = 0; iCase < arCases.GetLength(0); iCase++)
             {
-                Exec("UPDATE SERVER_MST SET DISABLED = 1 WHERE SERVER_ID = 2");
-                Timer oTimer = new Timer { Interval = 300 };
-                oTimer.Tick += (s, e) =>
+                string sMessage = null;
+                int iRows = 0;
+                WhenShown<frmAssignServersForProject>(oForm =>
                 {
-                    Form oHelp = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "frmHelpWindow" && f.Visible);
-                    if (oHelp == null) return;
-                    oTimer.Stop();
-                    sMessage = oHelp.Controls["lblMessage"].Text;
-                    iRows = oHelp.Controls.OfType<DataGridView>().First().Rows.Count;
-                    oHelp.Close();
-                };
-                oTimer.Start();
-                TickAndPressOk(oForm, 2, 0);
-            });
-            Assert.Equal(1, oFileManager.AssignServersForOrder(iOrderID, ""));
-            Assert.Equal("Following servers are not added or deleted", sMessage);
-            Assert.Equal(1, iRows);
-            Assert.Equal("3", Assigned());
+                    Exec(arCases[iCase, 1]);
+                    Timer oTimer = new Timer { Interval = 300 };
+                    oTimer.Tick += (s, e) =>
+                    {
+                        Form oHelp = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Name == "frmHelpWindow" && f.Visible);
+                        if (oHelp == null) return;
+                        oTimer.Stop();
+                        sMessage = oHelp.Controls["lblMessage"].Text;
+                        iRows = oHelp.Controls.OfType<DataGridView>().First().Rows.Count;
+                        oHelp.Close();
+                    };
+                    oTimer.Start();
+                    TickAndPressOk(oForm, int.Parse(arCases[iCase, 0]), 0);
+                });
+                Assert.Equal(1, oFileManager.AssignServersForOrder(iOrderID, ""));
+                Assert.Equal(arCases[iCase, 2], sMessage);
+                Assert.Equal(1, iRows);
+                Assert.Equal("3", Assigned());
+            }
         }
 
         [Fact]

@@ -18,6 +18,11 @@ namespace FileManager.Tests
             Assert.Equal("/srv/share/docs/a.txt", sPath);
             Assert.Equal(1, new FileManager(ref oTools).replaceSharedPathWithDriveLetter(ref sPath, ref sErr));
             Assert.Equal("W:/docs/a.txt", sPath);
+            Exec("UPDATE SERVER_MST SET WRENCH_DRIVE_LETTER = 'V', WRENCH_DRIVE_SHARED_PATH = '/srv/satellite' WHERE SERVER_ID = 2");
+            Shared.Tools oSatelliteTools = new Shared.Tools(sConnection, "tester", "DEFAULT", 2, 1, "http://localhost/satellite");
+            sPath = "/srv/satellite/docs/a.txt";
+            Assert.Equal(1, new FileManager(ref oSatelliteTools).replaceSharedPathWithDriveLetter(ref sPath, ref sErr));
+            Assert.Equal("V:/docs/a.txt", sPath);
         }
 
         [Fact]

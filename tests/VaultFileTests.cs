@@ -30,6 +30,11 @@ namespace FileManager.Tests
             string sErr = string.Empty;
             Assert.Equal(-1, oFileManager.Clone(876543, ref iClonedID, ref sErr));
             Assert.Equal("Failed to read file details", sErr);
+            int iFileID = SaveFile("lost.txt", "x");
+            File.Delete(VaultPath(iFileID));
+            oTools = new Shared.Tools(sConnection, "tester", "DEFAULT", 1, 1, "http://localhost/satellite");
+            Assert.Equal(-1, new FileManager(ref oTools).Clone(iFileID, ref iClonedID, ref sErr));
+            Assert.StartsWith("Specified file belongs to a satellite server [MAIN-Main server]", sErr);
         }
 
         [Fact]
@@ -110,6 +115,12 @@ namespace FileManager.Tests
             Assert.Equal("%PDF rendition", File.ReadAllText(sOut));
             Assert.Equal(-1, oFileManager.CopyPDF(iFileID, Path.Combine(sWork, "no", "x.pdf"), ref sErr));
             Assert.Equal("Given destination directory does not exists", sErr);
+            Exec("UPDATE DP_LEVEL_DOC SET DOC_ENCRYPTION = 1");
+            int iSecureID = SaveFile("secure.dwg", "drawing");
+            string sSecure = Path.Combine(Path.GetDirectoryName(VaultPath(iSecureID)), "WRENCHPDF", iSecureID + "_secure.pdf");
+            Assert.Equal(1, oTools.FileEncrypt(MakeFile("secure.pdf", "%PDF secure"), sSecure, iSecureID, null, ref sErr));
+            Assert.Equal(1, oFileManager.CopyPDF(iSecureID, sOut, ref sErr));
+            Assert.Equal("%PDF secure", File.ReadAllText(sOut));
         }
 
         [Fact]

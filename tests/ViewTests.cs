@@ -23,6 +23,7 @@ namespace FileManager.Tests
             Registry.ClassesRoot.DeleteSubKeyTree(".fmtest", false);
             Registry.ClassesRoot.DeleteSubKeyTree(".pdf", false);
             Registry.ClassesRoot.DeleteSubKeyTree(".txt", false);
+            Registry.ClassesRoot.DeleteSubKeyTree(".TXT", false);
             Registry.ClassesRoot.DeleteSubKeyTree(".QQQ", false);
             Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Autodesk", false);
         }
@@ -107,6 +108,12 @@ namespace FileManager.Tests
                 Assert.Equal(1, oFileManager.GetViewer(iDocID, arCases[i, 0], arCases[i, 1], ref iViewer, ref sErr));
                 Assert.Equal(arCases[i, 3], iViewer);
             }
+            Exec("UPDATE FILE_TYPE_MASTER SET IS_WIN_SETTING = 2 WHERE FILE_TYPE = '.TXT'");
+            Viewers(0, 1);
+            Associate(".TXT");
+            Viewer eNative = (Viewer)(-1);
+            Assert.True(oFileManager.GetViewer(iDocID, -1, -1, Mode.Single, ref eNative, ref sErr) == 1, sErr);
+            Assert.Equal(Viewer.Native, eNative);
             Exec("UPDATE FILE_INDEX SET FILE_COMPOSITION = 1 WHERE FILE_ID = @P0", iDocFile);
             Viewer eDefault = (Viewer)(-1);
             Assert.Equal(1, oFileManager.GetViewer(iDocID, -1, -1, Mode.Single, ref eDefault, ref sErr));
@@ -134,6 +141,12 @@ namespace FileManager.Tests
             Assert.True(oFileManager.View_File(iFileID, ref sErr) == 1, sErr);
             for (int i = 0; i < 50 && !File.Exists(sMarker); i++) Thread.Sleep(100);
             Assert.Equal("shown content", File.ReadAllText(sMarker));
+            Exec("UPDATE FILE_TYPE_MASTER SET IS_WIN_SETTING = 4");
+            Viewers(2, 3);
+            File.Delete(sMarker);
+            Assert.True(oFileManager.View_File(SaveFile("shown copy.txt", "spaced name"), ref sErr) == 1, sErr);
+            for (int i = 0; i < 50 && !File.Exists(sMarker); i++) Thread.Sleep(100);
+            Assert.Equal("spaced name", File.ReadAllText(sMarker));
             Exec("UPDATE SERVER_MST SET DISABLED = 1 WHERE SERVER_ID = 1");
             File.Delete(sMarker);
             Assert.True(oFileManager.View_RecycleBinFile(iFileID, ref sErr) == 1, sErr);
