@@ -1150,15 +1150,15 @@ namespace FileManager
 
                     DataRow oDr = oCheckInDs.Tables[0].NewRow();
                     oDr["REV_NO_INDEX"] = 0;
-                    oDr["FILE_ID"] = (int)FileID;
-                    oDr["TEMP_FILE_URL"] = (string)sVaultPath;
-                    oDr["COMMENTS"] = (string)"";
-                    oDr["SOURCE_LOCATION"] = (string)SourceFileName;
-                    oDr["ORIGINAL_F_NAME"] = (string)Path.GetFileName(SourceFileName);
-                    oDr["FILE_TYPE"] = (string)(Path.GetExtension(TempPath.ToString().ToUpper().Trim()));
-                    oDr["FILE_LAST_MODIFIED_ON"] = (DateTime)File.GetLastWriteTime(SourceFileName);
+                    oDr["FILE_ID"] = FileID;
+                    oDr["TEMP_FILE_URL"] = sVaultPath;
+                    oDr["COMMENTS"] = "";
+                    oDr["SOURCE_LOCATION"] = SourceFileName;
+                    oDr["ORIGINAL_F_NAME"] = Path.GetFileName(SourceFileName);
+                    oDr["FILE_TYPE"] = Path.GetExtension(TempPath.ToUpper().Trim());
+                    oDr["FILE_LAST_MODIFIED_ON"] = File.GetLastWriteTime(SourceFileName);
                     oDr["IS_ENCRYPTED"] = iEncrypt;
-                    oDr["FILE_COMPOSITION"] = (int)0;
+                    oDr["FILE_COMPOSITION"] = 0;
                     oCheckInDs.Tables[0].Rows.Add(oDr);
                     oCheckInDs.AcceptChanges();
 

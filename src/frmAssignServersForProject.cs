@@ -5,12 +5,7 @@ using System.Windows.Forms;
 
 using WMsg;
 using Shared;
-using AutoVue;
-using WBizLogics;
 using Nucleus_GateWay;
-
-using O2S.Components.PDF4NET;
-using PDF4NET = O2S.Components.PDF4NET.PDFDocument;
 
 namespace FileManager
 {
@@ -186,7 +181,7 @@ namespace FileManager
                     }
                 }
                 eServerRetCode = (NucleusEnumerators.ReturnCode_Nucleus)oAssignProjects.UpdateProject(ref oDsProject, ref sErrDesc);
-                if(eServerRetCode != (NucleusEnumerators.ReturnCode_Nucleus)NucleusEnumerators.ReturnCode_Nucleus.CONST_SUCCESS)
+                if(eServerRetCode != NucleusEnumerators.ReturnCode_Nucleus.CONST_SUCCESS)
                 {
                     oUtility = new cUtilities(ref oTools);
                     // With an error code, the details window opens when PROCESS_DETAILS has a row.
