@@ -57,7 +57,7 @@ namespace FileManager
         }
         #endregion
 
-        #region FILE MANAGER FUNCTONS
+        #region FILE MANAGER FUNCTIONS
 
         #region Save Functions
         public int Save(ref int FileID, string SourceFileName, ref string ErrorOnFailure, bool bGenerateNewNo = false, Document.DocumentType eDocType = Document.DocumentType.Uploaded_File_Type)
@@ -116,7 +116,7 @@ namespace FileManager
             int iEncrypt = 0;
             int iServerID = 0;
             string[] SQL = new string[1];
-            int iRowCout = 0;
+            int iRowCount = 0;
             System.Data.DataSet oDs = new System.Data.DataSet();
             System.Data.DataSet dsSatellite_Server = new System.Data.DataSet();
             bool bToBeTransferredToMainServer = true;
@@ -132,8 +132,8 @@ namespace FileManager
                 {
                     SQL[0] = @"*,select FI.SERVER_ID,SM.SERVER_DESC ,SM.SERVER_URL ,SM.SERVER_VAULT_PATH 
                                             FROM FILE_INDEX FI INNER JOIN SERVER_MST SM  ON SM.SERVER_ID =FI.SERVER_ID WHERE FI.FILE_ID="+ FileID.ToString();
-                    iRowCout = oTools.GetData(oTools.Native, SQL, ref  oDs, ref ErrorOnFailure);
-                    if (iRowCout > 0 )
+                    iRowCount = oTools.GetData(oTools.Native, SQL, ref  oDs, ref ErrorOnFailure);
+                    if (iRowCount > 0 )
                     {
                         FileID = GetNextFileID();
                     }
@@ -154,8 +154,8 @@ namespace FileManager
                         SQL[0] = @"*,select SOURCE_SERVER_ID from DENY_REPLICATION_SERVER where (DEST_SERVER_ID=" + iServerID + @" and SOURCE_SERVER_ID=" +
                                  oTools.LogOnServerID + @" ) OR  (DEST_SERVER_ID=" +
                                         oTools.LogOnServerID + @" and SOURCE_SERVER_ID=" + iServerID + ")";
-                        iRowCout = oTools.GetData(oTools.Native, SQL, ref  dsSatellite_Server, ref ErrorOnFailure);
-                        if (iRowCout <= 0) throw new Exception(ErrorOnFailure);                     
+                        iRowCount = oTools.GetData(oTools.Native, SQL, ref  dsSatellite_Server, ref ErrorOnFailure);
+                        if (iRowCount <= 0) throw new Exception(ErrorOnFailure);                     
                         if (dsSatellite_Server != null) { if (dsSatellite_Server.Tables.Count > 0) { if (dsSatellite_Server.Tables[0].Rows.Count > 0) { bToBeTransferredToMainServer=false; } } }
                     }
                 }
@@ -769,7 +769,7 @@ namespace FileManager
 
         public int Clone(int FileID, ref int ClonedFileID, ref string ErrorOnFailure)
         {
-            int FileCompostion = 0;
+            int iFileComposition = 0;
             try
             {
                 string ServerName = string.Empty;
@@ -800,7 +800,7 @@ namespace FileManager
                 FileServerURL3 = ds.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
                 string SourceFilePath = ds.Tables[0].Rows[0]["VAULT_PATH"].ToString();
                 string FileServerVaultPath = ds.Tables[0].Rows[0]["SERVER_VAULT_PATH"].ToString();
-                string orignal_name_from_file_index = ds.Tables[0].Rows[0]["ORIGINAL_F_NAME"].ToString();
+                string sOriginalFileName = ds.Tables[0].Rows[0]["ORIGINAL_F_NAME"].ToString();
                 int.TryParse(ds.Tables[0].Rows[0]["DOC_TYPE"].ToString() , out doctype);
 
                 if (!FileServerVaultPath[FileServerVaultPath.Length - 1].ToString().Equals(@"\")) FileServerVaultPath = FileServerVaultPath + @"\";
@@ -833,21 +833,21 @@ namespace FileManager
                 string[] SQLResult = new string[1];
                 int iEncrypt = 0;
                  
-                if (Path.GetExtension(SourceFilePath).ToUpper() == ".PDF") FileCompostion = 2; else FileCompostion = 0;
+                if (Path.GetExtension(SourceFilePath).ToUpper() == ".PDF") iFileComposition = 2; else iFileComposition = 0;
                 if (IsFileSecure(FileID) == 1)
                 {
                     iEncrypt = 1;
                     arResult[0] = "INSERT INTO FILE_INDEX (FILE_ID, VAULT_PATH, SERVER_ID,IS_ENCRYPTED,PDF_CREATION_STATUS,LOGIN_NAME,UPLOAD_STATUS,ORIGINAL_F_NAME,FILE_TYPE,DOC_TYPE) VALUES("
                     + ClonedFileID.ToString() + ",  N'" + oTools.CompileSQL(DestinationFilePath)
                     + "', " + iServerID.ToString() +
-                    "," + iEncrypt.ToString() + "," + FileCompostion.ToString() + ", N'" + oTools.CompileSQL(oTools.LoginName) + "',2, N'" + oTools.CompileSQL(orignal_name_from_file_index) + "','" + oTools.CompileSQL(Path.GetExtension(orignal_name_from_file_index)) + "'," + doctype.ToString() + ")";
+                    "," + iEncrypt.ToString() + "," + iFileComposition.ToString() + ", N'" + oTools.CompileSQL(oTools.LoginName) + "',2, N'" + oTools.CompileSQL(sOriginalFileName) + "','" + oTools.CompileSQL(Path.GetExtension(sOriginalFileName)) + "'," + doctype.ToString() + ")";
                 }
                 else
                 {
                     arResult[0] = "INSERT INTO FILE_INDEX (FILE_ID, VAULT_PATH, SERVER_ID,PDF_CREATION_STATUS,LOGIN_NAME,UPLOAD_STATUS,ORIGINAL_F_NAME,FILE_TYPE,DOC_TYPE) VALUES("
                     + ClonedFileID.ToString() + ",  N'" + oTools.CompileSQL(DestinationFilePath)
                     + "', " + iServerID.ToString() +
-                    "," + FileCompostion.ToString() + ", N'" + oTools.CompileSQL(oTools.LoginName) + "',2, N'" + oTools.CompileSQL(orignal_name_from_file_index) + "', N'" + oTools.CompileSQL(Path.GetExtension(orignal_name_from_file_index)) + "'," + doctype.ToString() + ")";
+                    "," + iFileComposition.ToString() + ", N'" + oTools.CompileSQL(oTools.LoginName) + "',2, N'" + oTools.CompileSQL(sOriginalFileName) + "', N'" + oTools.CompileSQL(Path.GetExtension(sOriginalFileName)) + "'," + doctype.ToString() + ")";
                 }
                 if (oTools.ExecuteSQL(oTools.Native, arResult, ref SQLResult, ref ErrorOnFailure) < 1) throw new Exception(ErrorOnFailure);
                 return 1;
@@ -1097,9 +1097,9 @@ namespace FileManager
                     int iBytesRead = oFileStream.Read(buffer, 0, 6);
                     oFileStream.Close();
                     string sByteString = string.Empty;
-                    foreach (byte bytec in buffer)
+                    foreach (byte bytValue in buffer)
                     {
-                        sByteString += bytec.ToString();
+                        sByteString += bytValue.ToString();
                     }
                     if (sByteString == "358571675850")
                     {
@@ -1867,7 +1867,7 @@ namespace FileManager
         /// <param name="bNeedLiveReplication">Pass False,if you do not want replication to occur at once rather than to happen on schedule</param>
         /// <param name="ErrorOnFailure">Pass empty string parameter. On exception this argument returns exception message</param>
         /// <returns> 0 - If file already available on target file server OR If the selected server is containing the file , 1 - if replication successful, -1 - Replication not successful (check argument ErrorOnFailure for details)</returns>
-        public int RaiseReplicationRequest(int FileID, int TargetServerID, bool bNeedLiveReplication,bool bisForecReplicate, string sDestinationFileName,int iFileEncrypted, ref string ErrorOnFailure)
+        public int RaiseReplicationRequest(int FileID, int TargetServerID, bool bNeedLiveReplication,bool bisForceReplicate, string sDestinationFileName,int iFileEncrypted, ref string ErrorOnFailure)
         {
             try
             {
@@ -1888,7 +1888,7 @@ namespace FileManager
                 { return 0; }
                 bool bDisabled = (Convert.ToInt32(DS.Tables[2].Rows[0]["DISABLED"].ToString()) == 0);
                 bool bAllowRep = (Convert.ToInt32(DS.Tables[2].Rows[0]["ALLOW_REPLICATION"].ToString()) == 1);
-                if (!bisForecReplicate)
+                if (!bisForceReplicate)
                 {
 
                     if (bDisabled == false || bAllowRep == false) return 0;
@@ -3477,7 +3477,7 @@ namespace FileManager
             string[] arSql = new string[1];
             string[] sQLResult = new string[1];
             System.Data.DataSet oDs = new DataSet();
-            int iSerrverId = 0;
+            int iServerId = 0;
             try
             {
                 arSql[0] = "*,SELECT SERVER_ID FROM FILE_REPLICA FR INNER JOIN DOC_INFO DI ON FR.FILE_ID=DI.FILE_ID WHERE DI.IDOC_ID =  N'" + iMainDocId.ToString() + "'";
@@ -3486,8 +3486,8 @@ namespace FileManager
                 {
                     foreach (DataRow dr in oDs.Tables[0].Rows )
                     {
-                        int.TryParse(dr["SERVER_ID"].ToString(), out iSerrverId);
-                        iRetval = RaiseReplicationRequest(iFileID, iSerrverId, false, false, sDestinationFileName, iFileEncrypted, ref rsErrorOnFailure);
+                        int.TryParse(dr["SERVER_ID"].ToString(), out iServerId);
+                        iRetval = RaiseReplicationRequest(iFileID, iServerId, false, false, sDestinationFileName, iFileEncrypted, ref rsErrorOnFailure);
                     }
                 }
                 iRetval = 1;
@@ -3515,7 +3515,7 @@ namespace FileManager
             string[] arSql = new string[1];
             string[] sQLResult = new string[1];
             System.Data.DataSet oDs = new DataSet();
-            int iSerrverId = 0;
+            int iServerId = 0;
             try
             {
                 arSql[0] = "*,SELECT SERVER_ID, SERVER_DESC, REMARKS FROM SERVER_MST WHERE DISABLED = 0 AND ALLOW_REPLICATION = 1 AND SERVER_ID <>  N'" + oTools.LogOnServerID.ToString() + "' ORDER BY SERVER_DESC";
@@ -3524,8 +3524,8 @@ namespace FileManager
                 {
                     foreach (DataRow dr in oDs.Tables[0].Rows)
                     {
-                        int.TryParse(dr["SERVER_ID"].ToString(), out iSerrverId);
-                        iRetval = RaiseReplicationRequest(iFileID, iSerrverId, false, false, sDestinationFileName, 0, ref rsErrorOnFailure);
+                        int.TryParse(dr["SERVER_ID"].ToString(), out iServerId);
+                        iRetval = RaiseReplicationRequest(iFileID, iServerId, false, false, sDestinationFileName, 0, ref rsErrorOnFailure);
                     }
                 }
                 iRetval = 1;
@@ -3563,9 +3563,9 @@ namespace FileManager
                         oFileStream.Close();
                         oFileStream.Dispose();
 
-                        foreach (byte bytec in oBytSignature)
+                        foreach (byte bytValue in oBytSignature)
                         {
-                            sSignature += bytec.ToString();
+                            sSignature += bytValue.ToString();
                         }
                         return sSignature;
                     }
@@ -3592,9 +3592,9 @@ namespace FileManager
                         int iBytesRead = oFileStream.Read(oBytSignature, 0, 16);
                         oFileStream.Close();
 
-                        foreach (byte bytec in oBytSignature)
+                        foreach (byte bytValue in oBytSignature)
                         {
-                            sSignature += bytec.ToString();
+                            sSignature += bytValue.ToString();
                         }
                         return sSignature;
                     }
@@ -3621,9 +3621,9 @@ namespace FileManager
                         int iBytesRead = oFileStream.Read(oBytSignature, 0, 16);
                         oFileStream.Close();
 
-                        foreach (byte bytec in oBytSignature)
+                        foreach (byte bytValue in oBytSignature)
                         {
-                            sSignature += bytec.ToString();
+                            sSignature += bytValue.ToString();
                         }
                         return sSignature;
                     }
@@ -3650,9 +3650,9 @@ namespace FileManager
                         int iBytesRead = oFileStream.Read(oBytSignature, 0, 14);
                         oFileStream.Close();
 
-                        foreach (byte bytec in oBytSignature)
+                        foreach (byte bytValue in oBytSignature)
                         {
-                            sSignature += bytec.ToString();
+                            sSignature += bytValue.ToString();
                         }
                         return sSignature;
                     }
@@ -3679,9 +3679,9 @@ namespace FileManager
                         int iBytesRead = oFileStream.Read(oBytSignature, 0, 14);
                         oFileStream.Close();
 
-                        foreach (byte bytec in oBytSignature)
+                        foreach (byte bytValue in oBytSignature)
                         {
-                            sSignature += bytec.ToString();
+                            sSignature += bytValue.ToString();
                         }
                         return sSignature;
                     }
@@ -3708,9 +3708,9 @@ namespace FileManager
                         int iBytesRead = oFileStream.Read(oBytSignature, 0, 6);
                         oFileStream.Close();
 
-                        foreach (byte bytec in oBytSignature)
+                        foreach (byte bytValue in oBytSignature)
                         {
-                            sSignature += bytec.ToString();
+                            sSignature += bytValue.ToString();
                         }
                         return sSignature;
                     }

@@ -11,7 +11,7 @@ namespace FileManager
 {
     public partial class frmAssignServersForProject : Form
     {
-        #region Veriables
+        #region Variables
         private Shared.Tools oTools;
         private DataTable oDtServerList = null;
         private DataTable oDtOldServerDetails = null;

@@ -10,7 +10,7 @@ namespace FileManager
 {
     public partial class frmPostReplicationRequest : Form
     {
-        #region Veriables
+        #region Variables
         private Shared.Tools oTools;
         private DataTable oDtFileList = null;
         private DataTable oDtServers = null;
@@ -31,7 +31,7 @@ namespace FileManager
         {
             try
             {
-                HandleLode();
+                HandleLoad();
 
                 CWEIManager oCweiObj = null;
                 object voParent = null;
@@ -60,7 +60,7 @@ namespace FileManager
         /// <summary>
         /// On failure the form disposes itself after reporting, so Load ends with no usable dialog.
         /// </summary>
-        private void HandleLode()
+        private void HandleLoad()
         {
             try
             {
@@ -86,7 +86,7 @@ namespace FileManager
         private void PostRequests()
         {
             oTools.Msg("Processing your requests, Please wait...");
-            cDocument oDocuemnt = new cDocument(ref oTools);
+            cDocument oDocument = new cDocument(ref oTools);
             DataSet oDsPostReplicationRequest = new DataSet();
             string sErrDesc = string.Empty;
             DataRow oDrNew;
@@ -128,7 +128,7 @@ namespace FileManager
                 if (oTools.GetData(oTools.Native, sGetSchemaFlag, ref oDsAssoFileList, ref sXmlStrins) < 1)
                     throw new Exception(sXmlStrins);
 
-                oDocuemnt.GetSchemaCreateReplicationRequest(ref oDsPostReplicationRequest, ref sErrDesc);
+                oDocument.GetSchemaCreateReplicationRequest(ref oDsPostReplicationRequest, ref sErrDesc);
                 // PROCESS_ID keeps increasing across all servers and files, so every INPUT_MAIN
                 // row has a distinct ID starting at 1.
                 int iProcessId = 1;
@@ -181,7 +181,7 @@ namespace FileManager
                 }
                 // All rows go to the service in a single call. Any non-success result keeps the
                 // dialog open and shows sErrDesc.
-                if(oDocuemnt.CreateReplicationRequest(ref oDsPostReplicationRequest,ref sErrDesc) != NucleusEnumerators.ReturnCode_Nucleus.CONST_SUCCESS)
+                if(oDocument.CreateReplicationRequest(ref oDsPostReplicationRequest,ref sErrDesc) != NucleusEnumerators.ReturnCode_Nucleus.CONST_SUCCESS)
                 { throw (new Exception(sErrDesc)); }
 
                 this.Close();
