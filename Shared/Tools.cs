@@ -212,7 +212,7 @@ namespace Shared
             }
         }
 
-        public void GetLogOnServerDetails(ref string sServerName, ref string sServerURL, ref string sServerURL3, ref string sVaultPath)
+        public void GetLogOnServerDetails(ref string sServerName, ref string sServerURL, ref string sExtServerURL, ref string sVaultPath)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace Shared
                 if (oDt.Rows.Count == 0) return;
                 sServerName = oDt.Rows[0]["SERVER_DESC"].ToString();
                 sServerURL = oDt.Rows[0]["SERVER_URL"].ToString();
-                sServerURL3 = oDt.Rows[0]["EXT_SERVER_URL"].ToString();
+                sExtServerURL = oDt.Rows[0]["EXT_SERVER_URL"].ToString();
                 sVaultPath = oDt.Rows[0]["SERVER_VAULT_PATH"].ToString().Trim();
                 if (sVaultPath.Length > 0 && !sVaultPath.EndsWith("/") && !sVaultPath.EndsWith("\\")) sVaultPath += Path.DirectorySeparatorChar;
             }

@@ -159,8 +159,8 @@ namespace FileManager
                         if (dsSatellite_Server != null) { if (dsSatellite_Server.Tables.Count > 0) { if (dsSatellite_Server.Tables[0].Rows.Count > 0) { bToBeTransferredToMainServer=false; } } }
                     }
                 }
-                string sServerName = string.Empty, sServerURL = string.Empty, sVaultPath = string.Empty, sServerURL3 = string.Empty;
-                this.oTools.GetLogOnServerDetails(ref sServerName, ref sServerURL, ref sServerURL3, ref sVaultPath);
+                string sServerName = string.Empty, sServerURL = string.Empty, sVaultPath = string.Empty, sExtServerURL = string.Empty;
+                this.oTools.GetLogOnServerDetails(ref sServerName, ref sServerURL, ref sExtServerURL, ref sVaultPath);
                 string FileName = Path.GetFileName(SourceFileName);
                 string sExt = Path.GetExtension(SourceFileName);
                 FileName = Path.GetFileNameWithoutExtension(SourceFileName);
@@ -199,11 +199,11 @@ namespace FileManager
                     if (sVaultPath.Equals(string.Empty)) throw new Exception(sFileNotAvailableMessage);
                     if (CustomRegularExpressions.IsValidURL(sServerURL) == false) throw new Exception(sFileNotAvailableMessage);
 
-                    if (!sServerURL3.Equals(string.Empty) && CustomRegularExpressions.IsValidURL(sServerURL3))
+                    if (!sExtServerURL.Equals(string.Empty) && CustomRegularExpressions.IsValidURL(sExtServerURL))
                     {
                         if (IsGenoSecure() == 1)
                         {
-                            if (this.oTools.FileEncrypt(SourceFileName, DestFileLocation, FileID, sServerURL3, ref ErrorOnFailure) < 1)
+                            if (this.oTools.FileEncrypt(SourceFileName, DestFileLocation, FileID, sExtServerURL, ref ErrorOnFailure) < 1)
                             {
                                 if (this.oTools.FileEncrypt(SourceFileName, DestFileLocation, FileID, sServerURL,  ref ErrorOnFailure) < 1)
                                 {
@@ -219,7 +219,7 @@ namespace FileManager
                         }
                         else
                         {
-                            if (this.oTools.PutFile(SourceFileName, DestFileLocation, sServerURL3,  ref ErrorOnFailure) < 0)
+                            if (this.oTools.PutFile(SourceFileName, DestFileLocation, sExtServerURL,  ref ErrorOnFailure) < 0)
                             {
                                 if (this.oTools.PutFile(SourceFileName, DestFileLocation, sServerURL,  ref ErrorOnFailure) < 0)
                                 {
@@ -772,12 +772,12 @@ namespace FileManager
             int iFileComposition = 0;
             try
             {
-                string ServerName = string.Empty;
-                string Domain = string.Empty;
-                string Password = string.Empty;
-                string UDomain = string.Empty;
+                string sServerName = string.Empty;
+                string sServerURL = string.Empty;
+                string sVaultPath = string.Empty;
+                string sExtServerURL = string.Empty;
                 int doctype = -1;
-                oTools.GetLogOnServerDetails(ref ServerName, ref Domain, ref UDomain, ref Password);
+                oTools.GetLogOnServerDetails(ref sServerName, ref sServerURL, ref sExtServerURL, ref sVaultPath);
                 string[] arResult = new string[1];
                 System.Data.DataSet ds = new System.Data.DataSet();
                 arResult[0] = string.Format(@"*,
@@ -796,8 +796,8 @@ namespace FileManager
                 if (oTools.GetData(oTools.Native, arResult, ref ds, ref ErrorOnFailure) < 1) throw new Exception(ErrorOnFailure);
                 if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0) throw new Exception("Failed to read file details");
                 string FileServerURL = ds.Tables[0].Rows[0]["SERVER_URL"].ToString();
-                string FileServerURL3 = string.Empty;
-                FileServerURL3 = ds.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
+                string FileExtServerURL = string.Empty;
+                FileExtServerURL = ds.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
                 string SourceFilePath = ds.Tables[0].Rows[0]["VAULT_PATH"].ToString();
                 string FileServerVaultPath = ds.Tables[0].Rows[0]["SERVER_VAULT_PATH"].ToString();
                 string sOriginalFileName = ds.Tables[0].Rows[0]["ORIGINAL_F_NAME"].ToString();
@@ -820,9 +820,9 @@ namespace FileManager
                     if (CustomRegularExpressions.IsValidURL(FileServerURL) == false) throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator");
                     if (oTools.CloneFile(SourceFilePath, DestinationFilePath, FileServerURL, ref ErrorOnFailure) < 1)
                     {
-                        if (!FileServerURL3.Equals(string.Empty) && CustomRegularExpressions.IsValidURL(FileServerURL3))
+                        if (!FileExtServerURL.Equals(string.Empty) && CustomRegularExpressions.IsValidURL(FileExtServerURL))
                         {
-                            if (oTools.CloneFile(SourceFilePath, DestinationFilePath, FileServerURL3, ref ErrorOnFailure) < 1)
+                            if (oTools.CloneFile(SourceFilePath, DestinationFilePath, FileExtServerURL, ref ErrorOnFailure) < 1)
                             {
                                 throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                             }
@@ -871,11 +871,11 @@ namespace FileManager
         {
             try
             {
-                string ServerName = string.Empty;
-                string Domain = string.Empty;
-                string Password = string.Empty;
-                string UDomain = string.Empty;
-                oTools.GetLogOnServerDetails(ref ServerName, ref Domain, ref UDomain, ref Password);
+                string sServerName = string.Empty;
+                string sServerURL = string.Empty;
+                string sVaultPath = string.Empty;
+                string sExtServerURL = string.Empty;
+                oTools.GetLogOnServerDetails(ref sServerName, ref sServerURL, ref sExtServerURL, ref sVaultPath);
                 string[] sSQL = new string[1];
                 System.Data.DataSet ods = new System.Data.DataSet();
                 sSQL[0] = "*, SELECT FILE_INDEX.VAULT_PATH, FILE_INDEX.SERVER_ID, SERVER_MST.SERVER_URL ,SERVER_MST.EXT_SERVER_URL FROM FILE_INDEX INNER JOIN SERVER_MST ON FILE_INDEX.SERVER_ID = SERVER_MST.SERVER_ID WHERE FILE_INDEX.FILE_ID = " + FileID.ToString();
@@ -883,8 +883,8 @@ namespace FileManager
                 if (ods == null || ods.Tables.Count == 0 || ods.Tables[0].Rows.Count == 0) throw new Exception("Failed to read file details");
                 string SourceFilePath = ods.Tables[0].Rows[0]["VAULT_PATH"].ToString();
                 string FileServerURL = ods.Tables[0].Rows[0]["SERVER_URL"].ToString();
-                string FileServerURL3 = string.Empty;                
-                FileServerURL3 = ods.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
+                string FileExtServerURL = string.Empty;                
+                FileExtServerURL = ods.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
                 int iServerIDOfFile = GetFileServerID(FileID);
                 if (RemoveAndPostReplicationFileDeleteRequest(FileID, ref ErrorOnFailure) == -1) throw new Exception(ErrorOnFailure);
                 if (oTools.MainServerID == iServerIDOfFile)
@@ -896,9 +896,9 @@ namespace FileManager
                     if (CustomRegularExpressions.IsValidURL(FileServerURL) == false) throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator");
                     if (oTools.KillFile(SourceFilePath, FileServerURL, ref ErrorOnFailure) < 1)
                     {
-                        if (!FileServerURL3.Equals(string.Empty) && CustomRegularExpressions.IsValidURL(FileServerURL3))
+                        if (!FileExtServerURL.Equals(string.Empty) && CustomRegularExpressions.IsValidURL(FileExtServerURL))
                         {
-                            if (oTools.KillFile(SourceFilePath, FileServerURL3, ref ErrorOnFailure) < 1)
+                            if (oTools.KillFile(SourceFilePath, FileExtServerURL, ref ErrorOnFailure) < 1)
                             {
                                 throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                             }
@@ -1186,14 +1186,14 @@ namespace FileManager
                 return -1;
             }
         }
-        public int UpdateIndex(int FileID, int sSecure)
+        public int UpdateIndex(int FileID, int iSecure)
         {
             string[] SQL = new string[1];
             string[] SQLResult = new string[1];
             string ErrorOnFailure = string.Empty;
             try
             {
-                SQL[0] = "UPDATE FILE_INDEX SET IS_ENCRYPTED =  N'" + sSecure.ToString() + "' WHERE FILE_ID = " + FileID.ToString();
+                SQL[0] = "UPDATE FILE_INDEX SET IS_ENCRYPTED =  N'" + iSecure.ToString() + "' WHERE FILE_ID = " + FileID.ToString();
                 if (oTools.ExecuteSQL(oTools.Native, SQL, ref SQLResult, ref ErrorOnFailure) < 1)
                 {
                     return -1;
@@ -2248,7 +2248,7 @@ namespace FileManager
         #endregion
 
         #region Other Functions
-        public int IsFileSecure(int sFielID)
+        public int IsFileSecure(int iFileID)
         {
             try
             {
@@ -2256,7 +2256,7 @@ namespace FileManager
                 string ErrorOnFailure = string.Empty;
                 string[] SQL = new string[1];
                 System.Data.DataSet ds = new DataSet();
-                SQL[0] = "*, SELECT IS_ENCRYPTED FROM FILE_INDEX WHERE FILE_ID = " + sFielID.ToString();
+                SQL[0] = "*, SELECT IS_ENCRYPTED FROM FILE_INDEX WHERE FILE_ID = " + iFileID.ToString();
                 if (oTools.GetData(oTools.Native, SQL, ref ds, ref ErrorOnFailure) < 1) throw new Exception(ErrorOnFailure);
                 iResult = Convert.ToInt32(ds.Tables[0].Rows[0]["IS_ENCRYPTED"].ToString());
                 return iResult;
@@ -2359,13 +2359,13 @@ namespace FileManager
         public int CopyPDF(int FileID, string DestinationFileName, ref string ErrorOnFailure)
         {
             int IsFileSecure = this.IsFileSecure(FileID);
-            string ServerName = string.Empty;
-            string Domain = string.Empty;
-            string Password = string.Empty;
-            string UDomain = string.Empty;
+            string sServerName = string.Empty;
+            string sServerURL = string.Empty;
+            string sVaultPath = string.Empty;
+            string sExtServerURL = string.Empty;
             string GetDirName = string.Empty;
             string[] arResult = new string[1];
-            string FileCompFile, FileServerURL, FileServerURL3;
+            string FileCompFile, FileServerURL, FileExtServerURL;
             System.Data.DataSet ds = null;
             int IsValid = -1;
             try
@@ -2382,13 +2382,13 @@ namespace FileManager
                     throw new Exception("The file path of the selected file is too long. Please select another location.");
                 }
 
-                this.oTools.GetLogOnServerDetails(ref ServerName, ref Domain, ref UDomain, ref Password);
+                this.oTools.GetLogOnServerDetails(ref sServerName, ref sServerURL, ref sExtServerURL, ref sVaultPath);
                 arResult[0] = "*, SELECT FILE_INDEX.VAULT_PATH, FILE_INDEX.SERVER_ID, SERVER_MST.SERVER_URL, SERVER_MST.EXT_SERVER_URL FROM FILE_INDEX INNER JOIN SERVER_MST ON FILE_INDEX.SERVER_ID = SERVER_MST.SERVER_ID WHERE FILE_INDEX.FILE_ID = " + FileID.ToString();
                 if (oTools.GetData(oTools.Native, arResult, ref ds, ref ErrorOnFailure) < 1) throw new Exception(ErrorOnFailure);
                 if (ds == null || ds.Tables.Count == 0 || ds.Tables[0].Rows.Count == 0) throw new Exception("Failed to read file details");
                 FileCompFile = Path.GetDirectoryName(ds.Tables[0].Rows[0]["VAULT_PATH"].ToString()) + @"\WRENCHPDF\" + Path.GetFileNameWithoutExtension(ds.Tables[0].Rows[0]["VAULT_PATH"].ToString()) + ".pdf";
                 FileServerURL = ds.Tables[0].Rows[0]["SERVER_URL"].ToString();
-                FileServerURL3 = ds.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
+                FileExtServerURL = ds.Tables[0].Rows[0]["EXT_SERVER_URL"].ToString();
                 if (this.oTools.MainServerID == GetFileServerID(FileID))
                 {
                     if (IsFileSecure == 1) { if (oTools.FileDecrypt(FileCompFile, DestinationFileName, FileID, Type.Missing, ref ErrorOnFailure) < 1) throw new Exception(ErrorOnFailure); }
@@ -2401,7 +2401,7 @@ namespace FileManager
                     {
                         if (oTools.FileDecrypt(FileCompFile, DestinationFileName, FileID, FileServerURL, ref ErrorOnFailure) < 1)
                         {
-                            if (oTools.FileDecrypt(FileCompFile, DestinationFileName, FileID, FileServerURL3, ref ErrorOnFailure) < 1)
+                            if (oTools.FileDecrypt(FileCompFile, DestinationFileName, FileID, FileExtServerURL, ref ErrorOnFailure) < 1)
                             {
                                 throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                             }
@@ -2411,7 +2411,7 @@ namespace FileManager
                     {
                         if (oTools.GetFile(FileCompFile, DestinationFileName, FileServerURL , ref ErrorOnFailure) < 1)
                         {
-                            if (oTools.GetFile(FileCompFile, DestinationFileName, FileServerURL3, ref ErrorOnFailure) < 1)
+                            if (oTools.GetFile(FileCompFile, DestinationFileName, FileExtServerURL, ref ErrorOnFailure) < 1)
                             {
                                 throw new Exception("Specified file belongs to a satellite server [" + GetFileServerName(FileID) + "] and this server is not yet configured or not responding at this moment, Please contact your administrator" + Environment.NewLine + Environment.NewLine + "SYSTEM ERROR: " + ErrorOnFailure);
                             }
@@ -2433,10 +2433,10 @@ namespace FileManager
             finally
             {
                 arResult = null;
-                ServerName = null;
-                Domain = null;
-                Password = null;
-                UDomain = null;
+                sServerName = null;
+                sServerURL = null;
+                sVaultPath = null;
+                sExtServerURL = null;
                 GetDirName = null;
                 ds = null;
             }
@@ -2664,14 +2664,14 @@ namespace FileManager
         }
         private string GetServerDateTime()
         {
-            string ErrorOnFailure = string.Empty;
+            string sServerDate = string.Empty;
             string DateErrorMessage = string.Empty;
             string formatSpecification = "yyyy/MM/dd HH:mm:sss";
             System.IFormatProvider formatProvider = System.Globalization.CultureInfo.CreateSpecificCulture("en-US");
             try
             {
-                if (oTools.GetDate(ref ErrorOnFailure, ref DateErrorMessage) < 1) return DateTime.Now.ToString(formatSpecification);
-                return Convert.ToDateTime(ErrorOnFailure).ToString(formatSpecification,formatProvider);
+                if (oTools.GetDate(ref sServerDate, ref DateErrorMessage) < 1) return DateTime.Now.ToString(formatSpecification);
+                return Convert.ToDateTime(sServerDate).ToString(formatSpecification,formatProvider);
             }
             catch { return DateTime.Now.ToString(formatSpecification, formatProvider); }
         }
@@ -2704,7 +2704,7 @@ namespace FileManager
         }
         private void ShowFileInAutoView(string vsSourceFile, ref string sErr)
         {
-            int unRetval = -1;
+            int iRetval = -1;
             sErr = "";
             string FileExtension = "";
              
@@ -2716,16 +2716,16 @@ namespace FileManager
                 
                 if (FileExtension.Equals(".JT"))
                 {
-                    unRetval = oAViewer.View(vsSourceFile, ref sErr);
-                    if (unRetval != 1)
+                    iRetval = oAViewer.View(vsSourceFile, ref sErr);
+                    if (iRetval != 1)
                     {
                         throw new Exception(sErr);
                     }
                 }
                 else
                 {
-                    unRetval = oAViewer.EnableDisablePrint(ref sErr);
-                    if (unRetval != 1) throw new Exception(sErr);
+                    iRetval = oAViewer.EnableDisablePrint(ref sErr);
+                    if (iRetval != 1) throw new Exception(sErr);
                     AutoVue.frmAutoView objfrmAutoView = new AutoVue.frmAutoView(ref this.oTools);
                     objfrmAutoView.iDoc_Object_ID = iDocumenIdForViewing;                    
                     objfrmAutoView.SourceFile = vsSourceFile;
@@ -2818,7 +2818,7 @@ namespace FileManager
              System.Data.DataSet oDs = null, oDsConfig = null; 
             oDs = new DataSet();
             int iFile_Composition = 0;
-            WBizLogics.CWinAPI oWBizLogics = null; 
+            WBizLogics.CWinAPI oWinAPI = null; 
             string sMessage = string.Empty;
             try
             {
@@ -2911,11 +2911,11 @@ namespace FileManager
                             else if (iViewerType == (int)Shared.Enumerators.ControlSettings.ViewerSettingsType.PDFXchangeViewer)  // PDFXchange
                             {
 
-                                    oWBizLogics = new CWinAPI();
+                                    oWinAPI = new CWinAPI();
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp.pdf");
                                     if (!System.IO.File.Exists(sPath))
                                         System.IO.File.Create(sPath).Dispose();
-                                    if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
+                                    if (oWinAPI.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                     {
                                         eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.PDFXchangeViewer;
                                     }
@@ -2970,8 +2970,8 @@ namespace FileManager
                                             sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + oDs.Tables[2].Rows[0][0].ToString());
                                             if (!System.IO.File.Exists(sPath))
                                                 System.IO.File.Create(sPath).Dispose();
-                                            oWBizLogics = new CWinAPI();
-                                            if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                                            oWinAPI = new CWinAPI();
+                                            if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                             {
                                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                                             }
@@ -2992,8 +2992,8 @@ namespace FileManager
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp.pdf");
                                     if (!System.IO.File.Exists(sPath))
                                         System.IO.File.Create(sPath).Dispose();
-                                    oWBizLogics = new CWinAPI();
-                                    if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
+                                    oWinAPI = new CWinAPI();
+                                    if (oWinAPI.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                     {
                                         eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.PDFXchangeViewer;
                                     }
@@ -3038,8 +3038,8 @@ namespace FileManager
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0][0].ToString());
                                     if (!System.IO.File.Exists(sPath))
                                         System.IO.File.Create(sPath).Dispose(); 
-                                    oWBizLogics = new CWinAPI();
-                                     if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
+                                    oWinAPI = new CWinAPI();
+                                     if (oWinAPI.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                     {
                                         eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                                     }
@@ -3076,8 +3076,8 @@ namespace FileManager
                                 sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + oDs.Tables[2].Rows[0][0].ToString());
                                 if (!System.IO.File.Exists(sPath))
                                     System.IO.File.Create(sPath).Dispose();                                
-                                oWBizLogics = new CWinAPI();
-                                 if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                                oWinAPI = new CWinAPI();
+                                 if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 {
                                     if (iFile_Composition == 1)
                                     {
@@ -3095,8 +3095,8 @@ namespace FileManager
                                 sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0][0].ToString());
                                 if (!System.IO.File.Exists(sPath))
                                     System.IO.File.Create(sPath).Dispose();                                
-                                oWBizLogics = new CWinAPI();
-                                if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
+                                oWinAPI = new CWinAPI();
+                                if (oWinAPI.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                 {
                                     if (iFile_Composition == 1)
                                     {
@@ -3127,8 +3127,8 @@ namespace FileManager
                                 sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + oDs.Tables[2].Rows[0][0].ToString());
                                 if (!System.IO.File.Exists(sPath))
                                     System.IO.File.Create(sPath).Dispose();
-                                oWBizLogics = new CWinAPI();
-                                if (oWBizLogics.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
+                                oWinAPI = new CWinAPI();
+                                if (oWinAPI.NativeApplication_Exists(sPath, ref sMessage) == CEnum.ReturnCodes.SUCCESS)
                                 {
                                     eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                                 }
@@ -3210,7 +3210,7 @@ namespace FileManager
             {
                 oDs = null;
                 sSQL = null;
-                oWBizLogics = null;
+                oWinAPI = null;
             }
             return iResult;
         }
@@ -3221,7 +3221,7 @@ namespace FileManager
             int iIsWinSetting = -1;
             int iViewerType = -1;
              System.Data.DataSet oDs = new DataSet();
-            WBizLogics.CWinAPI oWBizLogics = null;
+            WBizLogics.CWinAPI oWinAPI = null;
             string sPath = string.Empty;
             try
             {
@@ -3270,11 +3270,11 @@ namespace FileManager
                         }
                         else if (iViewerType == (int)Shared.Enumerators.ControlSettings.ViewerSettingsType.PDFXchangeViewer)  // PDFXchange
                         {
-                                oWBizLogics = new CWinAPI();
+                                oWinAPI = new CWinAPI();
                                 sPath = System.IO.Path.GetTempPath() + "Testtemp.pdf";
                                 if (!System.IO.File.Exists(sPath)) System.IO.File.Create(sPath).Dispose();
-                                oWBizLogics = new CWinAPI();
-                                if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                                oWinAPI = new CWinAPI();
+                                if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 {
                                     eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.PDFXchangeViewer;
                                 }
@@ -3318,12 +3318,12 @@ namespace FileManager
                                 }
                                 if (oDs == null || oDs.Tables == null || oDs.Tables.Count == 0 || oDs.Tables[0].Rows.Count == 0)
                                 {
-                                    oWBizLogics = new CWinAPI();
+                                    oWinAPI = new CWinAPI();
                                     sPath = oTools.RemoveIllegalCharacters_In_FileNames(System.IO.Path.GetTempPath() + "Testtemp" + System.DateTime.Now.ToString() + sFileExtension);
                                     if (!System.IO.File.Exists(sPath))
                                         System.IO.File.Create(sPath).Dispose();
-                                    oWBizLogics = new CWinAPI();
-                                    if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                                    oWinAPI = new CWinAPI();
+                                    if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                     {
                                         eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                                     }
@@ -3339,12 +3339,12 @@ namespace FileManager
                         else if (iViewerType == (int)Shared.Enumerators.ControlSettings.ViewerSettingsType.PDFXchangeViewer)  // PDFXchange
                         {
 
-                            oWBizLogics = new CWinAPI();
+                            oWinAPI = new CWinAPI();
                             sPath = System.IO.Path.GetTempPath() + "Testtemp.pdf";
                             if (!System.IO.File.Exists(sPath))
                                 System.IO.File.Create(sPath).Dispose();
-                            oWBizLogics = new CWinAPI();
-                            if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                            oWinAPI = new CWinAPI();
+                            if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                             {
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.PDFXchangeViewer;
                             }
@@ -3367,12 +3367,12 @@ namespace FileManager
                         }
                         else
                         {
-                                oWBizLogics = new CWinAPI();
+                                oWinAPI = new CWinAPI();
                                 sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                                 if (!System.IO.File.Exists(sPath))
                                     System.IO.File.Create(sPath).Dispose();
-                                oWBizLogics = new CWinAPI();
-                                if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                                oWinAPI = new CWinAPI();
+                                if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 {
                                     eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                                 }
@@ -3385,12 +3385,12 @@ namespace FileManager
                         }                            
                         break;
                     case (int)Shared.Enumerators.ControlSettings.ViewerSettings.AutoCADViewer: // AutoCAD 
-                        oWBizLogics = new CWinAPI();
+                        oWinAPI = new CWinAPI();
                         sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                         if (!System.IO.File.Exists(sPath))
                             System.IO.File.Create(sPath).Dispose();
-                        oWBizLogics = new CWinAPI();
-                        if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                        oWinAPI = new CWinAPI();
+                        if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                             eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                         else
                         {
@@ -3404,24 +3404,24 @@ namespace FileManager
 
                         if (iViewerType == (int)Shared.Enumerators.ControlSettings.ViewerSettingsType.WebViewer) 
                         {
-                                oWBizLogics = new CWinAPI();
+                                oWinAPI = new CWinAPI();
                                 sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                                 if (!System.IO.File.Exists(sPath))
                                     System.IO.File.Create(sPath).Dispose();
-                                oWBizLogics = new CWinAPI();
-                                if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                                oWinAPI = new CWinAPI();
+                                if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                     eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                                 else
                                     eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.WrenchViewer;
                         }
                         else if (iViewerType == (int)Shared.Enumerators.ControlSettings.ViewerSettingsType.PDFXchangeViewer)  // PDFXchange
                         {
-                            oWBizLogics = new CWinAPI();
+                            oWinAPI = new CWinAPI();
                             sPath = System.IO.Path.GetTempPath() + "Testtemp" + sFileExtension;
                             if (!System.IO.File.Exists(sPath))
                                 System.IO.File.Create(sPath).Dispose();
-                            oWBizLogics = new CWinAPI();
-                            if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                            oWinAPI = new CWinAPI();
+                            if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                             else
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.PDFXchangeViewer;
@@ -3431,12 +3431,12 @@ namespace FileManager
                             eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.NativeViewer;
                         else
                         {
-                            oWBizLogics = new CWinAPI();
+                            oWinAPI = new CWinAPI();
                             sPath = System.IO.Path.GetTempPath() + "Testtemp.pdf";
                             if (!System.IO.File.Exists(sPath))
                                 System.IO.File.Create(sPath).Dispose();
-                            oWBizLogics = new CWinAPI();
-                            if (oWBizLogics.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
+                            oWinAPI = new CWinAPI();
+                            if (oWinAPI.NativeApplication_Exists(sPath, ref rsErr) == CEnum.ReturnCodes.SUCCESS)
                                 eViewerSetting = Shared.Enumerators.ControlSettings.ViewerSettings.Native;
                             else
                             {
@@ -3467,7 +3467,7 @@ namespace FileManager
             {
                 oDs.Dispose();
                 sSQL = null;
-                oWBizLogics = null;
+                oWinAPI = null;
             }
             return iResult;
         }

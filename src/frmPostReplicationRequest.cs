@@ -98,7 +98,7 @@ namespace FileManager
                 // Commits the checkbox being edited so that REPLICATE holds the latest tick before
                 // it is filtered.
                 xtlServer.EndCurrentEdit();   
-                string sXmlStrins = string.Empty;
+                string sErrMsg = string.Empty;
                 FileManager fileManager = new FileManager(ref oTools);
 
                 // Rejects the request before any work when no server has REPLICATE = 1.
@@ -111,7 +111,7 @@ namespace FileManager
                // servers give 6, while linked-file rows are added without moving the counter.
                int iTotalRequests = iTotalFileSelected *  iTotalServerSelected;
                string sDocumentIDs = string.Empty;
-                string[] sGetSchemaFlag = new string[1];
+                string[] sSQL = new string[1];
                 string[] sGetData = new string[1];
                 DataSet oDsAssoFileList = new DataSet();
 
@@ -121,12 +121,12 @@ namespace FileManager
                 if (!sDocumentIDs.Equals(string.Empty)) 
                 { sDocumentIDs = sDocumentIDs.Substring(0, sDocumentIDs.Length - 1); }
 
-                sGetSchemaFlag[0] = "*" + "," + "SELECT * FROM DOC_INFO_ASSO WHERE LINK_OBJECT_ID " +
+                sSQL[0] = "*" + "," + "SELECT * FROM DOC_INFO_ASSO WHERE LINK_OBJECT_ID " +
                                      "in (" + sDocumentIDs + ") AND ASSOCIATION_TYPE NOT IN (10,11)";
 
-                // A result below 1 is treated as failure, and sXmlStrins then carries the message.
-                if (oTools.GetData(oTools.Native, sGetSchemaFlag, ref oDsAssoFileList, ref sXmlStrins) < 1)
-                    throw new Exception(sXmlStrins);
+                // A result below 1 is treated as failure, and sErrMsg then carries the message.
+                if (oTools.GetData(oTools.Native, sSQL, ref oDsAssoFileList, ref sErrMsg) < 1)
+                    throw new Exception(sErrMsg);
 
                 oDocument.GetSchemaCreateReplicationRequest(ref oDsPostReplicationRequest, ref sErrDesc);
                 // PROCESS_ID keeps increasing across all servers and files, so every INPUT_MAIN

@@ -175,8 +175,8 @@ namespace Nucleus_GateWay
                 sOldPath = oDt.Rows[0]["VAULT_PATH"].ToString();
             }
             else if (oTools.GetNextID("NEXT_FILE_ID", "CONFIG_DOC", ref iFileID, ref sErr) < 1) throw new Exception(sErr);
-            string sName = string.Empty, sURL = string.Empty, sURL3 = string.Empty, sVault = string.Empty;
-            oTools.GetLogOnServerDetails(ref sName, ref sURL, ref sURL3, ref sVault);
+            string sName = string.Empty, sURL = string.Empty, sExtURL = string.Empty, sVault = string.Empty;
+            oTools.GetLogOnServerDetails(ref sName, ref sURL, ref sExtURL, ref sVault);
             string sPath = sVault + iFileID.ToString() + "_" + sFileName;
             int iResult = iEncrypted == 1 ? oTools.FileEncrypt(sUploadPath, sPath, iFileID, Type.Missing, ref sErr) : oTools.PutFile(sUploadPath, sPath, Type.Missing, ref sErr);
             if (iResult < 1) throw new Exception(sErr);
@@ -257,8 +257,8 @@ namespace Nucleus_GateWay
             try
             {
                 if (!File.Exists(sSourceFile)) throw new Exception("File does not exist: " + sSourceFile);
-                string sName = string.Empty, sURL = string.Empty, sURL3 = string.Empty, sVault = string.Empty;
-                oTools.GetLogOnServerDetails(ref sName, ref sURL, ref sURL3, ref sVault);
+                string sName = string.Empty, sURL = string.Empty, sExtURL = string.Empty, sVault = string.Empty;
+                oTools.GetLogOnServerDetails(ref sName, ref sURL, ref sExtURL, ref sVault);
                 if (sVault.Length == 0) throw new Exception("Server settings are missing or not yet configured, Please contact your administrator");
                 sVaultPath = sVault + "UPLOAD_" + Guid.NewGuid().ToString("N") + "_" + Path.GetFileName(sSourceFile);
                 if (oTools.PutFile(sSourceFile, sVaultPath, Type.Missing, ref sLog) < 0) throw new Exception(sLog);
