@@ -311,15 +311,6 @@ namespace FileManager
         #region Copy Functions
         public int Copy(int FileID, string DestinationFileName, ref string ErrorOnFailure, int? iIsEmlFile = 0)
         {
-            int IsFileSecure = 0;
-            string ServerName = string.Empty;
-            string Domain = string.Empty;
-            string Password = string.Empty;
-            string UDomain = string.Empty;
-            string GetDirName = string.Empty;
-            string[] arResult = new string[1];
-            System.Data.DataSet ds = new System.Data.DataSet();
-            System.Data.DataSet oRetDataSet = null;
             int IsValid = -1;
             try
             {
@@ -335,13 +326,10 @@ namespace FileManager
                     throw new Exception("The file path of the selected file is too long. Please select another location.");
                 }
                 string sErrMsg = string.Empty;
-                string VaultPath = string.Empty;
-                string OriginalDocumentName = string.Empty;
                 string sDownloadUrl = string.Empty;
                 int can_view = -1;
                 int can_copy = -1;
                 System.Data.DataSet ods_FileInputMain = new System.Data.DataSet();
-                System.Data.DataSet ods_GetSchemaTableFileinput = new System.Data.DataSet();
                 System.Data.DataRow oDr;
                 cDocument obj_Document = new cDocument(ref this.oTools);
                 ReturnCode_Nucleus eRetCode = ReturnCode_Nucleus.FAILURE;
@@ -413,18 +401,6 @@ namespace FileManager
                 catch { }
                 return -1;
             }
-            finally
-            {
-                arResult = null;
-                ServerName = null;
-                Domain = null;
-                Password = null;
-                UDomain = null;
-                GetDirName = null;
-                ds = null;
-                oRetDataSet = null;
-
-            }
         }
         public int CopyBinFile(int FileID, string DestinationFileName, ref string ErrorOnFailure)
         {            
@@ -437,13 +413,10 @@ namespace FileManager
                     throw new Exception("The file path of the selected file is too long. Please select another location.");
                 }
                 string sErrMsg = string.Empty;
-                string VaultPath = string.Empty;
-                string OriginalDocumentName = string.Empty;
                 string sDownloadUrl = string.Empty;
                 int can_view = -1;
                 int can_copy = -1;
                 System.Data.DataSet ods_FileInputMain = new System.Data.DataSet();
-                System.Data.DataSet ods_GetSchemaTableFileinput = new System.Data.DataSet();
                 System.Data.DataRow oDr;
                 cDocument obj_Document = new cDocument(ref this.oTools);
                 ReturnCode_Nucleus eRetCode = ReturnCode_Nucleus.FAILURE;
@@ -517,15 +490,6 @@ namespace FileManager
         }
         public int Copy(string DestinationFileName, int FileID, ref string ErrorOnFailure)
         {
-            int IsFileSecure = 0;
-            string ServerName = string.Empty;
-            string Domain = string.Empty;
-            string Password = string.Empty;
-            string UDomain = string.Empty;
-            string GetDirName = string.Empty;
-            string[] arResult = new string[1];
-            System.Data.DataSet ds = new System.Data.DataSet();
-            System.Data.DataSet oRetDataSet = null;
             int IsValid = -1;
             try
             {
@@ -541,13 +505,10 @@ namespace FileManager
                     throw new Exception("The file path of the selected file is too long. Please select another location.");
                 }
                 string sErrMsg = string.Empty;
-                string VaultPath = string.Empty;
-                string OriginalDocumentName = string.Empty;
                 string sDownloadUrl = string.Empty;
                 int can_view = -1;
                 int can_copy = -1;
                 System.Data.DataSet ods_FileInputMain = new System.Data.DataSet();
-                System.Data.DataSet ods_GetSchemaTableFileinput = new System.Data.DataSet();
                 System.Data.DataRow oDr;
                 cDocument obj_Document = new cDocument(ref this.oTools);
                 ReturnCode_Nucleus eRetCode = ReturnCode_Nucleus.FAILURE;
@@ -616,18 +577,6 @@ namespace FileManager
                 }
                 catch { }
                 return -1;
-            }
-            finally
-            {
-                arResult = null;
-                ServerName = null;
-                Domain = null;
-                Password = null;
-                UDomain = null;
-                GetDirName = null;
-                ds = null;
-                oRetDataSet = null;
-
             }
         }
 
@@ -1094,7 +1043,7 @@ namespace FileManager
                 {
                     FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                     byte[] buffer = new byte[6];
-                    int iBytesRead = oFileStream.Read(buffer, 0, 6);
+                    oFileStream.Read(buffer, 0, 6);
                     oFileStream.Close();
                     string sByteString = string.Empty;
                     foreach (byte bytValue in buffer)
@@ -1124,7 +1073,6 @@ namespace FileManager
         public int OverwriteCN(int FileID, string SourceFileName, ref string ErrorOnFailure)
         {
             int iEncrypt = 0;
-            int iFileID = -1;
             string sVaultPath = string.Empty;
             string sUploadLog = string.Empty;
             string sUploadError = string.Empty;
@@ -1133,7 +1081,6 @@ namespace FileManager
             try
             {
                 string TempPath = SourceFileName;
-                iFileID = FileID;
                 if (SourceFileName.Length > 0)
                 {
                     cFileManager FileMgr = new cFileManager(ref this.oTools);
@@ -2069,14 +2016,11 @@ namespace FileManager
             int iRetval = -1;
             string sFileIDs = string.Empty;
             DataSet oDs = new DataSet();
-            DataSet oDsServers = new DataSet();
             string[] arResult = new string[1];
-            int iCount = -1;
             try
             {
                 if (roDsDocDetails != null && roDsDocDetails.Tables.Count > 0 && roDsDocDetails.Tables[0].Rows.Count > 0)
                 {
-                    iCount = roDsDocDetails.Tables[0].Rows.Count;
                     foreach (DataRow roDr in roDsDocDetails.Tables[0].Rows)
                     {
                         if (sFileIDs == string.Empty) sFileIDs = roDr["FILE_ID"].ToString();
@@ -2152,14 +2096,11 @@ namespace FileManager
             int iRetval = -1;
             string sFileIDs = string.Empty;
             DataSet oDs = new DataSet();
-            DataSet oDsServers = new DataSet();
             string[] arResult = new string[1];
-            int iCount = -1;
             try
             {
                 if (roDsDocDetails != null && roDsDocDetails.Tables.Count > 0 && roDsDocDetails.Tables[0].Rows.Count > 0)
                 {
-                    iCount = roDsDocDetails.Tables[0].Rows.Count;
                     foreach (DataRow roDr in roDsDocDetails.Tables[0].Rows)
                         sFileIDs = sFileIDs + roDr["FILE_ID"].ToString() + ",";
 
@@ -2363,7 +2304,6 @@ namespace FileManager
             string sServerURL = string.Empty;
             string sVaultPath = string.Empty;
             string sExtServerURL = string.Empty;
-            string GetDirName = string.Empty;
             string[] arResult = new string[1];
             string FileCompFile, FileServerURL, FileExtServerURL;
             System.Data.DataSet ds = null;
@@ -2437,7 +2377,6 @@ namespace FileManager
                 sServerURL = null;
                 sVaultPath = null;
                 sExtServerURL = null;
-                GetDirName = null;
                 ds = null;
             }
         }
@@ -2758,7 +2697,6 @@ namespace FileManager
             iViewer = -1;
             System.Data.DataSet oDs = null;
             oDs = new DataSet();
-            int iFile_Composition = 0;
             try
             {
                 if (iVerNo == -1 && iRevNo == -1)
@@ -3475,7 +3413,6 @@ namespace FileManager
         {
             int iRetval = 0;
             string[] arSql = new string[1];
-            string[] sQLResult = new string[1];
             System.Data.DataSet oDs = new DataSet();
             int iServerId = 0;
             try
@@ -3513,7 +3450,6 @@ namespace FileManager
         {
             int iRetval = -1;
             string[] arSql = new string[1];
-            string[] sQLResult = new string[1];
             System.Data.DataSet oDs = new DataSet();
             int iServerId = 0;
             try
@@ -3558,7 +3494,7 @@ namespace FileManager
                     {
                         System.IO.FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                         byte[] oBytSignature = new byte[6];
-                        int iBytesRead = oFileStream.Read(oBytSignature, 0, 6);
+                        oFileStream.Read(oBytSignature, 0, 6);
                         oFileStream.Flush();
                         oFileStream.Close();
                         oFileStream.Dispose();
@@ -3589,7 +3525,7 @@ namespace FileManager
                     {
                         System.IO.FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                         byte[] oBytSignature = new byte[16];
-                        int iBytesRead = oFileStream.Read(oBytSignature, 0, 16);
+                        oFileStream.Read(oBytSignature, 0, 16);
                         oFileStream.Close();
 
                         foreach (byte bytValue in oBytSignature)
@@ -3618,7 +3554,7 @@ namespace FileManager
                     {
                         System.IO.FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                         byte[] oBytSignature = new byte[16];
-                        int iBytesRead = oFileStream.Read(oBytSignature, 0, 16);
+                        oFileStream.Read(oBytSignature, 0, 16);
                         oFileStream.Close();
 
                         foreach (byte bytValue in oBytSignature)
@@ -3647,7 +3583,7 @@ namespace FileManager
                     {
                         System.IO.FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                         byte[] oBytSignature = new byte[14];
-                        int iBytesRead = oFileStream.Read(oBytSignature, 0, 14);
+                        oFileStream.Read(oBytSignature, 0, 14);
                         oFileStream.Close();
 
                         foreach (byte bytValue in oBytSignature)
@@ -3676,7 +3612,7 @@ namespace FileManager
                     {
                         System.IO.FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                         byte[] oBytSignature = new byte[14];
-                        int iBytesRead = oFileStream.Read(oBytSignature, 0, 14);
+                        oFileStream.Read(oBytSignature, 0, 14);
                         oFileStream.Close();
 
                         foreach (byte bytValue in oBytSignature)
@@ -3705,7 +3641,7 @@ namespace FileManager
                     {
                         System.IO.FileStream oFileStream = new FileStream(sFilePath, FileMode.Open);
                         byte[] oBytSignature = new byte[6];
-                        int iBytesRead = oFileStream.Read(oBytSignature, 0, 6);
+                        oFileStream.Read(oBytSignature, 0, 6);
                         oFileStream.Close();
 
                         foreach (byte bytValue in oBytSignature)

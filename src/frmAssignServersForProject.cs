@@ -112,8 +112,6 @@ namespace FileManager
                 xtlServer.EndCurrentEdit();
 
                 string sErrDesc = string.Empty;
-                string[] sGetSchemaFlag = new string[1];
-                string[] sGetData = new string[1];
 
                 cUtilities oUtility;
                 cProject oAssignProjects = null;
@@ -127,7 +125,6 @@ namespace FileManager
                 int iReportingDocumentID = -1;
 
                 string sMessage = string.Empty;
-                string sMessageHeader = string.Empty;
                 string sErrorMessage = string.Empty;
 
                 oAssignProjects = new cProject(ref oTools);

@@ -99,7 +99,6 @@ namespace FileManager
                 // it is filtered.
                 xtlServer.EndCurrentEdit();   
                 string sErrMsg = string.Empty;
-                FileManager fileManager = new FileManager(ref oTools);
 
                 // Rejects the request before any work when no server has REPLICATE = 1.
                 if (oDtServers.Select("REPLICATE = 1").Length == 0)
@@ -112,7 +111,6 @@ namespace FileManager
                int iTotalRequests = iTotalFileSelected *  iTotalServerSelected;
                string sDocumentIDs = string.Empty;
                 string[] sSQL = new string[1];
-                string[] sGetData = new string[1];
                 DataSet oDsAssoFileList = new DataSet();
 
                 foreach(DataRow oDr in oDtFileList.Rows)
