@@ -70,24 +70,23 @@ namespace FileManager
             try
             {
                 
-                string TempPath = SourceFileName;
                 if (SourceFileName.Length > 0)
                 {
                     cFileManager FileMgr = new cFileManager(ref this.oTools);
-                    if (FileMgr.UploadFile(TempPath, ref sVaultPath, ref iEncrypt, ref sUploadLog, -1, null) < 1)
+                    if (FileMgr.UploadFile(SourceFileName, ref sVaultPath, ref iEncrypt, ref sUploadLog, -1, null) < 1)
                     {
                         sUploadError = sUploadLog.ToString();
                         throw new Exception(sUploadError);
                     }
                     cDocument objExecuteProcess = new cDocument(ref this.oTools);
                     string sOriginalFileName = string.Empty;
-                    if (TempPath.Length > 0)
+                    if (SourceFileName.Length > 0)
                     {
                         string sTempFilePath = string.Empty;
                         string sTempFileNameWithoutExtension = string.Empty;
-                        GetOriginalFileName(TempPath, out sTempFilePath, out sOriginalFileName, out sTempFileNameWithoutExtension);
+                        GetOriginalFileName(SourceFileName, out sTempFilePath, out sOriginalFileName, out sTempFileNameWithoutExtension);
                     }
-                    if (!(objExecuteProcess.ManageFile(ref FileID, Path.GetFileName(TempPath), sVaultPath, TempPath, iEncrypt, ref sUploadLog, sOriginalFileName, eDocType, -1) == ReturnCode_Nucleus.SUCCESS))
+                    if (!(objExecuteProcess.ManageFile(ref FileID, Path.GetFileName(SourceFileName), sVaultPath, SourceFileName, iEncrypt, ref sUploadLog, sOriginalFileName, eDocType, -1) == ReturnCode_Nucleus.SUCCESS))
                     {
                         sUploadError = sUploadLog.ToString();
                     }
@@ -911,25 +910,24 @@ namespace FileManager
             string sUploadError = string.Empty;
             try
             {
-                string TempPath = SourceFileName;
                 iFileID = FileID;
                 if (SourceFileName.Length > 0)
                 {
                     cFileManager FileMgr = new cFileManager(ref this.oTools);
-                    if (FileMgr.UploadFile(TempPath, ref sVaultPath, ref iEncrypt, ref sUploadLog,-1,null) < 1)
+                    if (FileMgr.UploadFile(SourceFileName, ref sVaultPath, ref iEncrypt, ref sUploadLog,-1,null) < 1)
                     {
                         sUploadError = sUploadLog.ToString();
                         throw new Exception(sUploadError);
                     }
                     cDocument objExecuteProcess = new cDocument(ref this.oTools);
                     string sOriginalFileName = string.Empty;
-                    if (TempPath.Length > 0)
+                    if (SourceFileName.Length > 0)
                     {
                         string sTempFilePath = string.Empty;
                         string sTempFileNameWithoutExtension = string.Empty;
-                        GetOriginalFileName(TempPath, out sTempFilePath, out sOriginalFileName, out sTempFileNameWithoutExtension);
+                        GetOriginalFileName(SourceFileName, out sTempFilePath, out sOriginalFileName, out sTempFileNameWithoutExtension);
                     }
-                    if (!(objExecuteProcess.ManageFile(ref iFileID, Path.GetFileName(TempPath), sVaultPath, TempPath, iEncrypt, ref sUploadLog, sOriginalFileName, Document.DocumentType.ERROR, -1) == ReturnCode_Nucleus.SUCCESS))
+                    if (!(objExecuteProcess.ManageFile(ref iFileID, Path.GetFileName(SourceFileName), sVaultPath, SourceFileName, iEncrypt, ref sUploadLog, sOriginalFileName, Document.DocumentType.ERROR, -1) == ReturnCode_Nucleus.SUCCESS))
                     {
                         sUploadError = sUploadLog.ToString();
                     }
@@ -963,25 +961,24 @@ namespace FileManager
             string sUploadError = string.Empty;
             try
             {
-                string TempPath = SourceFileName;
                 iFileID = FileID;
                 if (SourceFileName.Length > 0)
                 {
                     cFileManager FileMgr = new cFileManager(ref this.oTools);
-                    if (FileMgr.UploadFile(TempPath, ref sVaultPath, ref iEncrypt, ref sUploadLog, -1, null) < 1)
+                    if (FileMgr.UploadFile(SourceFileName, ref sVaultPath, ref iEncrypt, ref sUploadLog, -1, null) < 1)
                     {
                         sUploadError = sUploadLog.ToString();
                         throw new Exception(sUploadError);
                     }
                     cDocument objExecuteProcess = new cDocument(ref this.oTools);
                     string sOriginalFileName = string.Empty;
-                    if (TempPath.Length > 0)
+                    if (SourceFileName.Length > 0)
                     {
                         string sTempFilePath = string.Empty;
                         string sTempFileNameWithoutExtension = string.Empty;
-                        GetOriginalFileName(TempPath, out sTempFilePath, out sOriginalFileName, out sTempFileNameWithoutExtension);
+                        GetOriginalFileName(SourceFileName, out sTempFilePath, out sOriginalFileName, out sTempFileNameWithoutExtension);
                     }
-                    if (!(objExecuteProcess.ManageFile(ref iFileID, Path.GetFileName(TempPath), sVaultPath, TempPath, iEncrypt, ref sUploadLog, sOriginalFileName, Document.DocumentType.Correspondence_Type, -1) == ReturnCode_Nucleus.SUCCESS))
+                    if (!(objExecuteProcess.ManageFile(ref iFileID, Path.GetFileName(SourceFileName), sVaultPath, SourceFileName, iEncrypt, ref sUploadLog, sOriginalFileName, Document.DocumentType.Correspondence_Type, -1) == ReturnCode_Nucleus.SUCCESS))
                     {
                         sUploadError = sUploadLog.ToString();
                     }
@@ -1012,10 +1009,10 @@ namespace FileManager
             if (iNativeFileApplication == 2)
             {
                 string strFileTypeToken = System.IO.Path.GetExtension(sFilePath.Trim().ToUpper());
-                int temp = 0;                
-                if (int.TryParse(strFileTypeToken.Replace(".",""), out temp))
+                int iPrintoutNo = 0;                
+                if (int.TryParse(strFileTypeToken.Replace(".",""), out iPrintoutNo))
                 {                    
-                    sClippedFilePath = sFilePath.Trim().ToUpper().Replace("." + temp.ToString(), "");
+                    sClippedFilePath = sFilePath.Trim().ToUpper().Replace("." + iPrintoutNo.ToString(), "");
                     sFileType = System.IO.Path.GetExtension(sClippedFilePath);     
                     sFileNameWithoutExtension = System.IO.Path.GetFileName(sClippedFilePath);
                 }
@@ -1080,11 +1077,10 @@ namespace FileManager
              string sMessage = string.Empty;
             try
             {
-                string TempPath = SourceFileName;
                 if (SourceFileName.Length > 0)
                 {
                     cFileManager FileMgr = new cFileManager(ref this.oTools);
-                    if (FileMgr.UploadFile(TempPath, ref sVaultPath, ref iEncrypt, ref sUploadLog, -1, null) < 1)
+                    if (FileMgr.UploadFile(SourceFileName, ref sVaultPath, ref iEncrypt, ref sUploadLog, -1, null) < 1)
                     {
                         sUploadError = sUploadLog.ToString();
                         throw new Exception(sUploadError);
@@ -1102,7 +1098,7 @@ namespace FileManager
                     oDr["COMMENTS"] = "";
                     oDr["SOURCE_LOCATION"] = SourceFileName;
                     oDr["ORIGINAL_F_NAME"] = Path.GetFileName(SourceFileName);
-                    oDr["FILE_TYPE"] = Path.GetExtension(TempPath.ToUpper().Trim());
+                    oDr["FILE_TYPE"] = Path.GetExtension(SourceFileName.ToUpper().Trim());
                     oDr["FILE_LAST_MODIFIED_ON"] = File.GetLastWriteTime(SourceFileName);
                     oDr["IS_ENCRYPTED"] = iEncrypt;
                     oDr["FILE_COMPOSITION"] = 0;
